@@ -413,7 +413,7 @@ namespace SolnoVo
             duskLightIndex = lightEngine.addNewLight(Color.White, 1000, new Vector2((float)game.Width / 2, (float)game.Height / 2));
             // The bunker light exists only in bunker mode; updateBacklight updates it only in that
             // mode.
-            if (game.gameType == Game1.GameType.BUNKER_WAVE)
+            if (game.gameType == (int)GameType.Defense)
             {
                 bunkerLightIndex = lightEngine.addNewLight(Color.White, 150, new Vector2((float)game.Width / 2, (float)game.Height / 2));
             }
@@ -452,10 +452,9 @@ namespace SolnoVo
                 duskLightIndex = lightEngine.addNewLight(Color.White, 1000, new Vector2((float)game.Width / 2, (float)game.Height / 2));
             }
 
-            // This light's index is not stored, so bunkerLightIndex stays -1 after this call.
             if (bunkerLightIndex == -1)
             {
-                lightEngine.addNewLight(Color.White, 100, new Vector2((float)game.Width / 2, (float)game.Height / 2));
+                bunkerLightIndex = lightEngine.addNewLight(Color.White, 100, new Vector2((float)game.Width / 2, (float)game.Height / 2));
             }
 
         }
@@ -599,12 +598,12 @@ namespace SolnoVo
 
 
                 // Bunker mode ends when the bunker's life reaches zero or less.
-                if (game.gameType == Game1.GameType.BUNKER_WAVE)
+                if (game.gameType == (int)GameType.Defense)
                 {
                     GameOver = ((Bunker)Game.Services.GetService(typeof(Bunker))).life <= 0;
                 }
                 // Survival mode ends only when none of the four players exists.
-                if (game.gameType == Game1.GameType.DEATH_SURVIVAL)
+                if (game.gameType == (int)GameType.Survival)
                 {
                     GameOver = (!players.GetPlayer(PlayerIndex.One).exists && !players.GetPlayer(PlayerIndex.Two).exists && !players.GetPlayer( PlayerIndex.Three).exists && !players.GetPlayer( PlayerIndex.Four).exists);
                 }
@@ -716,7 +715,7 @@ namespace SolnoVo
             // with 5000; each update overwrites that value.
             lightEngine.updateLight(sunLightIndex, sunTranscolor, 50000, new Vector2((float)game.Width / 2, (float)game.Height / 2));
             lightEngine.updateLight(duskLightIndex, duskTranscolor, 1000, new Vector2((float)game.Width / 2, (float)game.Height / 2));
-            if (game.gameType == Game1.GameType.BUNKER_WAVE)
+            if (game.gameType == (int)GameType.Defense)
             {
                 lightEngine.updateLight(bunkerLightIndex, Color.White, 100, new Vector2((float)game.Width / 2, (float)game.Height / 2));
             }
@@ -725,12 +724,12 @@ namespace SolnoVo
         
 
         /// <summary>
-        /// Draws shadows of players, projectiles, pickups and structures; rockets are drawn twice.
+        /// Draws shadows of players, projectiles, pickups and structures.
         /// </summary>
         public void DrawShadow()
         {
             players.DrawShadow();
-            rockets.DrawShadow();
+            bullets.DrawShadow();
             flares.DrawShadow();
             powerups.DrawShadow();
 

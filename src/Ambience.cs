@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 #endregion
 
@@ -134,15 +133,15 @@ namespace SolnoVo
                     if (playTransitionPeriod == true)
                     {
                         float maxVolume = game.soundVolume;
-                        // Computed but not used by anything below.
+                        // Day sounds fade out as the night loop fades in.
                         float timePeriod = timeElapsed / 3000.0F;
 
-                        playRandomDaySounds();
+                        playRandomDaySounds(maxVolume * (1 - timePeriod));
                     }
                     if (timeElapsed < 3000)
                     {
-                        // Day sounds keep playing through the whole fade into night.
-                        playRandomDaySounds();
+                        // Day sounds keep playing, fading out, through the whole fade into night.
+                        playRandomDaySounds(game.soundVolume * (1 - (timeElapsed / 3000.0F)));
                         
                     }
 
@@ -194,7 +193,7 @@ namespace SolnoVo
         /// </summary>
         private void updateDaySounds()
         {
-            float Volume = 0.0F;
+            float Volume = game.soundVolume;
             if (timeElapsed == 1)
             {
                 if (playTransitionPeriod == true)
@@ -227,7 +226,7 @@ namespace SolnoVo
                     playRandomNightSounds();
                 }
 
-                // This value is not applied to any sound.
+                // Day sounds fade in over the same period.
                 Volume = game.soundVolume * (timeElapsed / 3000.0F);
                 
             }
@@ -238,7 +237,7 @@ namespace SolnoVo
                 nextDayAnimalSound = (int)Helper.RandomBetween(120.0f, 2000.0f);
             }
 
-            playRandomDaySounds();
+            playRandomDaySounds(Volume);
             
             
         }
@@ -247,7 +246,7 @@ namespace SolnoVo
         /// Countdowns stop at 0 and play exactly when they reach it, so each sound plays once
         /// before being rescheduled.
         /// </summary>
-        private void playRandomDaySounds()
+        private void playRandomDaySounds(float volume)
         {
             if (nextDayAnimalSound > 0)
             {
@@ -256,7 +255,7 @@ namespace SolnoVo
 
             if (nextDayAnimalSound == 0)
             {
-                SoundHelper.PlaySound(game.soundAmbience[(int)Helper.RandomBetween(5.0f, 11.9f)], game.soundVolume, 1.0F, 0.5F, Helper.RandomBetween(0.25f, 0.75f));
+                SoundHelper.PlaySound(game.soundAmbience[(int)Helper.RandomBetween(5.0f, 11.9f)], volume, 1.0F, 0.5F, Helper.RandomBetween(0.25f, 0.75f));
                 nextDayAnimalSound = (int)Helper.RandomBetween(240.0f, 2000.0f);
             }
 
@@ -269,7 +268,7 @@ namespace SolnoVo
             {
                 // Wind uses slots 0 to 4 and day animals 5 to 11, so the sound table must hold at
                 // least 22 entries with night animals at 12 to 21.
-                SoundHelper.PlaySound(game.soundAmbience[(int)Helper.RandomBetween(0.0f, 4.9f)], game.soundVolume, 0.25f, 0.5f, Helper.RandomBetween(0.25f, 0.75f));
+                SoundHelper.PlaySound(game.soundAmbience[(int)Helper.RandomBetween(0.0f, 4.9f)], volume, 0.25f, 0.5f, Helper.RandomBetween(0.25f, 0.75f));
                 nextWindSound = (int)Helper.RandomBetween(240.0f, 5000.0f);
             }
         }

@@ -119,9 +119,9 @@ namespace SolnoVo
         private void checkCollisions()
         {
             #region Enemy One
-            // The bunker is only checked in Story games, and this runs before the weapon checks,
+            // The bunker is only checked in Defense games, and this runs before the weapon checks,
             // so an enemy stopped at the bunker this frame can still be hit in the same frame.
-            if (game.gameType == (int)GameType.Story)
+            if (game.gameType == (int)GameType.Defense)
             {
                 checkCollisionsBunkerEnemyOne();
             }
@@ -257,9 +257,9 @@ namespace SolnoVo
         /// </summary>
         private void checkCollisionsPlayerEnemyOne()
         {
-            // Contact between players and enemies matters only in Survival. Story returns early,
+            // Contact between players and enemies matters only in Survival. Defense returns early,
             // and the inner test repeats the Survival check, so any other game type does nothing.
-            if (game.gameType == (int)GameType.Story)
+            if (game.gameType == (int)GameType.Defense)
                 return;
 
             foreach (Player player in players.AllObjects)
@@ -310,9 +310,9 @@ namespace SolnoVo
                             }
                             else if (powerup.type == (int)PowerupType.Shield)
                             {
-                                // In Story mode the shield goes to the shared bunker instead of
+                                // In Defense mode the shield goes to the shared bunker instead of
                                 // the player who picked it up.
-                                if (game.gameType == (int)GameType.Story)
+                                if (game.gameType == (int)GameType.Defense)
                                 {
                                     bunker.setShieldPower();
                                 }
@@ -335,7 +335,7 @@ namespace SolnoVo
                             }
                             else if (powerup.type == (int)PowerupType.HealthAid)
                             {
-                                if (game.gameType == (int)GameType.Story)
+                                if (game.gameType == (int)GameType.Defense)
                                 {
                                     // A negative damage value heals by 100.
                                     bunker.damageBunker(-100.0f);

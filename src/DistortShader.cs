@@ -31,7 +31,8 @@ namespace SolnoVo
         public int life;
         public int Index = -1;
 
-        private ResolveTexture2D resolveTarget;
+        private Texture2D resolveTarget;
+        private Color[] backBufferData;
         private EffectParameter waveParam;
         private EffectParameter distortionParam;
         private EffectParameter centerCoordParam;
@@ -124,10 +125,11 @@ namespace SolnoVo
             base.Initialize();
             // Each instance uses its own clone, so its parameter values do not change other
             // shaders made from the same effect.
-            ripple = ripple.Clone(GraphicsDevice);
+            ripple = ripple.Clone();
 
             spriteBatch = (SpriteBatch)Game.Services.GetService(typeof(SpriteBatch));
-            resolveTarget = new ResolveTexture2D(GraphicsDevice, game.Width, game.Height, 1, GraphicsDevice.PresentationParameters.BackBufferFormat);
+            resolveTarget = new Texture2D(GraphicsDevice, game.Width, game.Height, false, GraphicsDevice.PresentationParameters.BackBufferFormat);
+            backBufferData = new Color[game.Width * game.Height];
 
             // Pass data to the ripple effect
             waveParam = ripple.Parameters["wave"];
@@ -143,7 +145,7 @@ namespace SolnoVo
             
             // Create a new render target for the distorted objects
             ShaderRenderTarget = CloneRenderTarget(GraphicsDevice, 1);
-            ShaderTexture = new Texture2D(GraphicsDevice, ShaderRenderTarget.Width, ShaderRenderTarget.Height, 1, TextureUsage.None, ShaderRenderTarget.Format);
+            ShaderTexture = new Texture2D(GraphicsDevice, ShaderRenderTarget.Width, ShaderRenderTarget.Height, false, ShaderRenderTarget.Format);
         }
         public override void Update(GameTime gameTime)
         {
@@ -190,10 +192,9 @@ namespace SolnoVo
         {
             return new RenderTarget2D(device,
             device.PresentationParameters.BackBufferWidth,
-            device.PresentationParameters.BackBufferHeight, numberLevels,
-            device.DisplayMode.Format,
-            device.PresentationParameters.MultiSampleType,
-            device.PresentationParameters.MultiSampleQuality);
+            device.PresentationParameters.BackBufferHeight, numberLevels != 1,
+            device.DisplayMode.Format, DepthFormat.None,
+            device.PresentationParameters.MultiSampleCount, RenderTargetUsage.DiscardContents);
         }
         #endregion
         protected override void UnloadContent()
@@ -202,22 +203,16 @@ namespace SolnoVo
         public void DrawHUD(GameTime gameTime)
         {
             // Copies the frame drawn so far out of the back buffer and draws it back over the
-            // whole screen through the ripple pass. Blend mode None replaces pixels instead of
+            // whole screen through the ripple pass. BlendState.Opaque replaces pixels instead of
             // blending.
-            GraphicsDevice.ResolveBackBuffer(resolveTarget);
+            GraphicsDevice.GetBackBufferData(backBufferData);
+            resolveTarget.SetData(backBufferData);
             ShaderTexture = resolveTarget;
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
-
-            ripple.Begin();
-            ripple.CurrentTechnique.Passes[0].Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, ripple);
 
                 spriteBatch.Draw(ShaderTexture, Vector2.Zero, Color.White);
 
-                // With deferred sorting the sprite reaches the device only at End, so End must
-                // come while the pass is still begun.
-                spriteBatch.End();
-                ripple.CurrentTechnique.Passes[0].End();
-                ripple.End();
+            spriteBatch.End();
         }
     }
 }

@@ -199,7 +199,7 @@ namespace SolnoVo
             // Speed is fixed at 1 here, so the animation cooldown is set now. Normal enemies get
             // theirs through unFreezeCreature and updateFreezeSpeed.
             setAnimationCooldown();
-            if (game.gameType == Game1.GAMETYPE_SURVIVAL)
+            if (game.gameType == (int)GameType.Survival)
             {
                 PlayerManager playerManager = (PlayerManager)Game.Services.GetService(typeof(PlayerManager));
                 targetPlayer = findClosestPlayer();
@@ -289,12 +289,12 @@ namespace SolnoVo
                 return;//Try again later
             }
 
-            if (game.gameType == Game1.GAMETYPE_DEFENSE)
+            if (game.gameType == (int)GameType.Defense)
             {
                 generatePathDefense(force);
             }
 
-            if (game.gameType == Game1.GAMETYPE_SURVIVAL)
+            if (game.gameType == (int)GameType.Survival)
             {
                 generatePathSurvival(force);
             }
@@ -674,11 +674,11 @@ namespace SolnoVo
             }
 
 
-            if (game.gameType == Game1.GAMETYPE_DEFENSE)
+            if (game.gameType == (int)GameType.Defense)
             {
                 UpdateDefense(gameTime);
             }
-            if (game.gameType == Game1.GAMETYPE_SURVIVAL)
+            if (game.gameType == (int)GameType.Survival)
             {
                 UpdateSurvival(gameTime);
             }
@@ -801,7 +801,7 @@ namespace SolnoVo
                 generatePath(false);
                 // A survival boss asks for a new target on every update. Its own 60-update
                 // cooldown in setNextWaypoint limits how often it actually retargets.
-                if ((map.GetTile(position).Equals(curTargetTile)) || (isBossEnemy && game.gameType == Game1.GAMETYPE_SURVIVAL))
+                if ((map.GetTile(position).Equals(curTargetTile)) || (isBossEnemy && game.gameType == (int)GameType.Survival))
                 {
                     setNextWaypoint();
                 }
@@ -1006,7 +1006,7 @@ namespace SolnoVo
         /// </summary>
         protected void setNextWaypoint(bool repeat)
         {
-            if (isBossEnemy && game.gameType == Game1.GAMETYPE_SURVIVAL)
+            if (isBossEnemy && game.gameType == (int)GameType.Survival)
             {
                 // Retargeting is limited to once every 60 updates. In between, the boss keeps its
                 // last velocity.
@@ -1034,7 +1034,7 @@ namespace SolnoVo
             {
                 // In defense mode, once the path is used up, the enemy heads straight for the
                 // destination tile.
-                if (game.gameType == Game1.GAMETYPE_DEFENSE)//This should only be true when the path is completed
+                if (game.gameType == (int)GameType.Defense)//This should only be true when the path is completed
                 {
                     curTargetTile = map.GetTile(destinationTarget);
                     velocity = speed * Helper.NormalizeVector(position, map.GetTileCenter(curTargetTile));
@@ -1471,11 +1471,11 @@ namespace SolnoVo
         {
             if (isDead || isAttacking)
                 return;
-            if (game.gameType == Game1.GAMETYPE_DEFENSE)
+            if (game.gameType == (int)GameType.Defense)
             {
                 curAnimation = 4;
             }
-            if (game.gameType == Game1.GAMETYPE_SURVIVAL)
+            if (game.gameType == (int)GameType.Survival)
             {
                 curAnimation = 10;
             }
@@ -1497,7 +1497,7 @@ namespace SolnoVo
 
         public Vector2 peekPositionAhead(int ticksAhead)
         {
-            return position;
+            return position + ticksAhead * speed * Vector2.Normalize(velocity);
         }
 
         public override void SetBounds()

@@ -58,7 +58,7 @@ namespace SolnoVo
             minRotationSpeed = -MathHelper.PiOver4;
             maxRotationSpeed = MathHelper.PiOver4;
 
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.NonPremultiplied;
             DrawOrder = 100; // higher numbers are in front of lower numbers
         }
 

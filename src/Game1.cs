@@ -104,7 +104,6 @@ namespace SolnoVo
 
         public Effect ripple;
         
-        ResolveTexture2D resolveTarget;
         RenderTarget2D ResizedRenderTarget;
         Texture2D ResizedTexture;
 
@@ -138,7 +137,6 @@ namespace SolnoVo
             graphics.PreferredBackBufferWidth = Width;  //drawing surface width
             graphics.PreferredBackBufferHeight = Height;  //drawing surface height
             graphics.PreferMultiSampling = true;
-            graphics.MinimumPixelShaderProfile = ShaderProfile.PS_2_0;
             
             bloom = new BloomComponent(this);
             this.Components.Add(bloom);
@@ -354,17 +352,15 @@ namespace SolnoVo
             startScene.Show(); // makes it visible
             activeScene = startScene;
 
-            MultiSampleType multiSampleCount;
-            int multiSampleQuality;
+            int multiSampleCount;
             PresentationParameters pp = GraphicsDevice.PresentationParameters;
-            multiSampleCount = pp.MultiSampleType;
-            multiSampleQuality = pp.MultiSampleQuality;
+            multiSampleCount = pp.MultiSampleCount;
 
             // The light map is lightEngineScale of the back buffer in each axis. At 1280x720 and
             // 0.125 that gives 160x90. MultiplyWithLightmap scales it back up by
             // 1/lightEngineScale, which is 8, so the two must use the same value. The multisample
-            // type and quality are copied from the back buffer's presentation parameters.
-            lightMap = new RenderTarget2D(GraphicsDevice, (int)(pp.BackBufferWidth * lightEngineScale), (int)(pp.BackBufferHeight * lightEngineScale), 1, SurfaceFormat.Color, multiSampleCount, multiSampleQuality);
+            // count is copied from the back buffer's presentation parameters.
+            lightMap = new RenderTarget2D(GraphicsDevice, (int)(pp.BackBufferWidth * lightEngineScale), (int)(pp.BackBufferHeight * lightEngineScale), false, SurfaceFormat.Color, DepthFormat.None, multiSampleCount, RenderTargetUsage.DiscardContents);
 
             base.LoadContent();
         }
@@ -579,12 +575,10 @@ namespace SolnoVo
                 {
                     SoundHelper.PlaySound(soundUI[3], soundVolume);
                     if (enterActionNext && !gameInProgress){
-                        // ReInit runs only when skill level 3 is chosen. pauseDelay of 60 blocks
-                        // pausing and the controller-loss check for the first second of play.
-                        if (skillLevel == 3) // Skill is 3 is Options Mod. Reset scene the first time they select Options Mod.
-                        {
-                            actionScene.ReInit();
-                        }
+                        // Every new game starts afresh with the chosen players and skill. pauseDelay
+                        // of 60 blocks pausing and the controller-loss check for the first second
+                        // of play.
+                        actionScene.ReInit();
                         MediaPlayer.Stop();
                         pauseDelay = 60;
                         this.ShowScene(actionScene);
@@ -853,11 +847,12 @@ namespace SolnoVo
             }
             // Reset each frame so the message clears once the pad reconnects. If several enabled
             // pads are missing, the highest-numbered one is reported. Unpausing is left to the
-            // game's own menu.
+            // game's own menu. Player 1 without a pad plays on keyboard and mouse, so pad 1 pauses
+            // only in the frame it is lost, and after unpausing player 1 goes on with the keyboard.
             controllerDisconnected = -1;
             if (this.activeScene == actionScene && pauseDelay == 0)
             {
-                if (player1Enabled == true && gamepadState1.IsConnected == false)
+                if (player1Enabled == true && oldGamePadState1.IsConnected && gamepadState1.IsConnected == false)
                 {
                     actionScene.Paused = true;
                     controllerDisconnected = 1;
@@ -1062,28 +1057,28 @@ namespace SolnoVo
         {
             // Draw the background
             SpriteSortMode p = SpriteSortMode.Deferred;
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, p, SaveStateMode.None);
+            spriteBatch.Begin(p, BlendState.NonPremultiplied);
                 DrawGround(gameTime);
             spriteBatch.End();
             if (gameInProgress)
             {
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Texture, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Texture, BlendState.NonPremultiplied);
                     EnemyOneManager eom;
                     eom = (EnemyOneManager)this.Services.GetService(typeof(EnemyOneManager));
                     eom.DrawDeadShadow();
                 spriteBatch.End();
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Texture, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Texture, BlendState.NonPremultiplied);
                     eom = (EnemyOneManager)this.Services.GetService(typeof(EnemyOneManager));
                     eom.DrawDead(gameTime);
                 spriteBatch.End();
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Texture, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Texture, BlendState.NonPremultiplied);
                     eom = (EnemyOneManager)this.Services.GetService(typeof(EnemyOneManager));
                     eom.DrawLiveShadow();
                 spriteBatch.End();
             }
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, p, SaveStateMode.None);
+            spriteBatch.Begin(p, BlendState.NonPremultiplied);
             // base.Draw is called inside an open SpriteBatch, so components that draw through the
             // shared spriteBatch service must not call Begin themselves.
             if (gameInProgress)
@@ -1094,13 +1089,13 @@ namespace SolnoVo
             spriteBatch.End();
             if (gameInProgress)
             {
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Texture, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Texture, BlendState.NonPremultiplied);
                     EnemyOneManager eom;
                     eom = (EnemyOneManager)this.Services.GetService(typeof(EnemyOneManager));
                     eom.DrawHUD(gameTime);
                 spriteBatch.End();
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, p, SaveStateMode.None);
+                spriteBatch.Begin(p, BlendState.NonPremultiplied);
                     Bunker b = (Bunker)this.Services.GetService(typeof(Bunker));
                     b.DrawHUD(gameTime);
 
@@ -1116,7 +1111,7 @@ namespace SolnoVo
                 DistortManager dm = (DistortManager)this.Services.GetService(typeof(DistortManager));
                 dm.DrawHUD(gameTime);
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, p, SaveStateMode.None);
+                spriteBatch.Begin(p, BlendState.NonPremultiplied);
                     b = (Bunker)this.Services.GetService(typeof(Bunker));
                     b.DrawShield(gameTime);
 
@@ -1129,7 +1124,7 @@ namespace SolnoVo
 
                 //placed under ground texture
                 //to render particle systems overtop the player
-                spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                     IceSmokeParticleSystem ise;
                     ise = (IceSmokeParticleSystem)this.Services.GetService(typeof(IceSmokeParticleSystem));
                     ise.DrawHUD(gameTime);
@@ -1154,7 +1149,7 @@ namespace SolnoVo
             if (gameInProgress)
             {
 
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend, p, SaveStateMode.None);
+                spriteBatch.Begin(p, BlendState.NonPremultiplied);
                     PlayerManager pm = (PlayerManager)this.Services.GetService(typeof(PlayerManager));
                     pm.DrawHUD(gameTime);
 
@@ -1164,7 +1159,7 @@ namespace SolnoVo
 
                 //placed on top of player texture
                 //to render particle systems overtop the player
-                spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                     ExplosionParticleSystem exp;
                     exp = (ExplosionParticleSystem)this.Services.GetService(typeof(ExplosionParticleSystem));
                     exp.DrawHUD(gameTime);
@@ -1195,7 +1190,7 @@ namespace SolnoVo
         public void DrawHUD(GameTime gameTime){            
             bloom.DrawBloom(gameTime);
             SpriteSortMode p = SpriteSortMode.Deferred;
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, p, SaveStateMode.None);
+            spriteBatch.Begin(p, BlendState.NonPremultiplied);
 
             if (gameInProgress)
             {
@@ -1476,6 +1471,36 @@ namespace SolnoVo
         }
 
         #region lightMapping
+        // The colour blending of DrawLightmap. Destination factor One keeps what is already in the
+        // light map and adds to it, so overlapping lights brighten each other instead of replacing
+        // each other. The source is weighted by the destination alpha of the target, and the
+        // target was cleared to black. The result therefore depends on what alpha the earlier
+        // lights have written into the map: the alpha channel blends apart (One, Zero), so each
+        // light writes its own alpha over what was there.
+        private static readonly BlendState lightMapBlend = new BlendState
+        {
+            ColorWriteChannels = ColorWriteChannels.All,
+            ColorSourceBlend = Blend.DestinationAlpha,
+            ColorDestinationBlend = Blend.One,
+            ColorBlendFunction = BlendFunction.Add,
+            AlphaSourceBlend = Blend.One,
+            AlphaDestinationBlend = Blend.Zero,
+            AlphaBlendFunction = BlendFunction.Add
+        };
+
+        // The colour blending of MultiplyWithLightmap. Source Zero and destination SourceColor
+        // must stay for this to be a pure multiply. Any other pair would add the light map on top
+        // of the scene instead of darkening it. Alpha is blended with the same factors.
+        private static readonly BlendState multiplyBlend = new BlendState
+        {
+            ColorSourceBlend = Blend.Zero,
+            ColorDestinationBlend = Blend.SourceColor,
+            ColorBlendFunction = BlendFunction.Add,
+            AlphaSourceBlend = Blend.Zero,
+            AlphaDestinationBlend = Blend.SourceAlpha,
+            AlphaBlendFunction = BlendFunction.Add
+        };
+
         /// <summary>
         /// Renders every existing light into the small lightMap target on a black clear. Only
         /// lights with a red channel above zero are drawn, so a light whose colour has R = 0
@@ -1485,27 +1510,13 @@ namespace SolnoVo
         private void DrawLightmap(GameTime gameTime)
         {
             // Set the render target
-            GraphicsDevice.SetRenderTarget(0, lightMap);
+            GraphicsDevice.SetRenderTarget(lightMap);
 
             // Clear the backbuffer
             GraphicsDevice.Clear(Color.Black);
 
             // Begin the sprite batch 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-            // Set the color blending
-
-            GraphicsDevice.RenderState.ColorWriteChannels = ColorWriteChannels.All;
-            // Destination factor One keeps what is already in the light map and adds to it, so
-            // overlapping lights brighten each other instead of replacing each other.
-            // SaveStateMode.SaveState in Begin restores the device state at End, so these
-            // overrides do not leak into later batches.
-            GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-            // The source is weighted by the destination alpha of the target, and the target was
-            // cleared to black. The result therefore depends on what alpha the earlier lights have
-            // written into the map.
-            GraphicsDevice.RenderState.SourceBlend = Blend.DestinationAlpha;
-            GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
-            GraphicsDevice.RenderState.SeparateAlphaBlendEnabled = true;
+            spriteBatch.Begin(SpriteSortMode.Deferred, lightMapBlend);
             
             LightEngine le = (LightEngine)this.Services.GetService(typeof(LightEngine));
 
@@ -1518,7 +1529,7 @@ namespace SolnoVo
             spriteBatch.End();
 
             // Reset the render target
-            GraphicsDevice.SetRenderTarget(0, null);
+            GraphicsDevice.SetRenderTarget(null);
         }
 
         /// <summary>
@@ -1530,18 +1541,10 @@ namespace SolnoVo
         private void MultiplyWithLightmap(GameTime gameTime)
         {
             // Begin the sprite batch
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
-
-            // Set the color blending
-            GraphicsDevice.RenderState.SourceBlend = Blend.Zero;
-            // SourceBlend must stay Zero and DestinationBlend SourceColor for this to be a pure
-            // multiply. Any other pair would add the light map on top of the scene instead of
-            // darkening it.
-            GraphicsDevice.RenderState.DestinationBlend = Blend.SourceColor;
-            GraphicsDevice.RenderState.BlendFunction = BlendFunction.Add;
+            spriteBatch.Begin(SpriteSortMode.Deferred, multiplyBlend);
 
             // Draw the Lightmap
-            spriteBatch.Draw(lightMap.GetTexture(), Vector2.Zero, new Rectangle(0, 0, lightMap.GetTexture().Width, lightMap.GetTexture().Height), Color.White, 0.0f, Vector2.Zero, 1 / lightEngineScale, SpriteEffects.None, 0);
+            spriteBatch.Draw(lightMap, Vector2.Zero, new Rectangle(0, 0, lightMap.Width, lightMap.Height), Color.White, 0.0f, Vector2.Zero, 1 / lightEngineScale, SpriteEffects.None, 0);
 
             // End the sprite batch
             spriteBatch.End();

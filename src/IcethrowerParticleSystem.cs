@@ -55,7 +55,7 @@ namespace SolnoVo
             minRotationSpeed = -MathHelper.PiOver4;
             maxRotationSpeed = MathHelper.PiOver4;
 
-            spriteBlendMode = SpriteBlendMode.Additive;
+            spriteBlendMode = BlendState.Additive;
             DrawOrder = 200; // higher numbers are in front of lower numbers
         }
 

@@ -87,7 +87,7 @@ namespace SolnoVo
             return addNewLight(color, range, position, -1);
         }
         /// <summary>
-        /// Returns the slot index of the armed light. When the pool is full nothing is armed and 0
+        /// Returns the slot index of the armed light. When the pool is full nothing is armed and -1
         /// is returned.
         /// </summary>
         public int addNewLight(Color color, float range, Vector2 position, int startLight)
@@ -100,7 +100,7 @@ namespace SolnoVo
                 lights[lightToUse].Index = lightToUse;
                 return lights[lightToUse].Index;
             }
-            return 0;
+            return -1;
         }
         public int addNewLight(Color color, float range, Vector2 position, int type, float rotation)
         {
@@ -124,7 +124,7 @@ namespace SolnoVo
                 lights[lightToUse].Index = lightToUse;
                 return lights[lightToUse].Index;
             }
-            return 0;
+            return -1;
         }
         #endregion CreateLights
         #region UpdateLights

@@ -362,6 +362,9 @@ namespace SolnoVo
 
             gunType = 0;
 
+            // Two each, so four players never need more than the 8 flares in FlareManager's pool.
+            setNumFlares(2);
+
             shotFired = 0;
 
             SetBounds();
@@ -521,9 +524,10 @@ namespace SolnoVo
                 }
             }
 
-            // Only one gun power applies at a time, in the order laser, spreader, rocket. A lower
-            // power's timer does not run while a higher one is active.
-            if (isLaserPower)
+            // Only one gun power applies at a time: the one chosen with changeWeapon while it lasts,
+            // else in the order laser, spreader, rocket. A power's timer runs only while it applies.
+            bool chosenHeld = (gunType == 1 && isSpreaderPower) || (gunType == 2 && isRocketPower) || (gunType == 3 && isLaserPower);
+            if (isLaserPower && (!chosenHeld || gunType == 3))
             {
                 gunType = 3;
                 laserCooldown--;
@@ -532,7 +536,7 @@ namespace SolnoVo
                     isLaserPower = false;
             }
             else
-                if (isSpreaderPower)
+                if (isSpreaderPower && (!chosenHeld || gunType == 1))
                 {
                     gunType = 1;
                     spreaderCooldown--;
@@ -2573,6 +2577,15 @@ namespace SolnoVo
 
         private void changeWeapon()
         {
+            for (int i = 1; i <= 3; i++)
+            {
+                int next = (gunType + i - 1) % 3 + 1;
+                if ((next == 1 && isSpreaderPower) || (next == 2 && isRocketPower) || (next == 3 && isLaserPower))
+                {
+                    gunType = next;
+                    return;
+                }
+            }
         }
 
         private void spawnIceTower(bool continued)
@@ -2971,7 +2984,7 @@ namespace SolnoVo
                 return;
             }
 
-            if (money < BARRIERCOST)
+            if (money < BARRIERUPGRADECOST)
             {
                 displayMoneyError();
                 return;

@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 namespace SolnoVo
 {
@@ -98,7 +96,7 @@ namespace SolnoVo
         {
             int powerupType;
             RoundManager roundManager = (RoundManager)Game.Services.GetService(typeof(RoundManager));
-            // Rerolls until the type is allowed: before round 20, Rapid is never kept.
+            // Rerolls until the type is allowed: before round 20, the laser is never kept.
             do
             {
                 if (!isBombTime)
@@ -108,19 +106,19 @@ namespace SolnoVo
                 else
                 {
                     // bombTimePowerup cycles 0, 1, 2. In gameType 1, every third bomb-time spawn,
-                    // starting with the first, is ZOMB and the rest are Bomb.
+                    // starting with the first, is HealthAid and the rest are Bomb.
                     if (bombTimePowerup == 0 && game.gameType == 1)
                     {
-                        powerupType = (int)Powerup.PowerupType.ZOMB;
+                        powerupType = (int)PowerupType.HealthAid;
                     }
                     else
                     {
-                        powerupType = (int)Powerup.PowerupType.Bomb;
+                        powerupType = (int)PowerupType.Bomb;
                     }
                     bombTimePowerup++;
                     if (bombTimePowerup > 2) { bombTimePowerup = 0; }
                 }
-            } while (roundManager.roundNum < 20 && powerupType == (int)Powerup.PowerupType.Rapid);
+            } while (roundManager.roundNum < 20 && powerupType == (int)PowerupType.Laser);
             // An open tile is picked even if the pool is full. If no slot is free, the spawn is
             // skipped.
             Vector2 tileVector = findOpenSpace();
@@ -199,9 +197,9 @@ namespace SolnoVo
                 }
                 else
                 {
-                    // During bomb time spawns are evenly spaced: every 200 ticks in Classic,
+                    // During bomb time spawns are evenly spaced: every 200 ticks in Defense,
                     // otherwise every 150.
-                    if (game.gameType == (int)Game1.GameType.Classic)
+                    if (game.gameType == (int)GameType.Defense)
                     {
                         spawnTimer = 200;
                     }
@@ -232,7 +230,7 @@ namespace SolnoVo
 
         /// <summary>
         /// spawnTimer = 0 makes the first bomb spawn on the next update if the window is open.
-        /// Resetting bombTimePowerup makes that first one ZOMB in gameType 1.
+        /// Resetting bombTimePowerup makes that first one HealthAid in gameType 1.
         /// </summary>
         public void spawnBombTime(int ticksToSpawnFor)
         {

@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 namespace SolnoVo
 {
@@ -50,7 +48,7 @@ namespace SolnoVo
             maxNumParticles = 2;
             minRotationSpeed = -MathHelper.PiOver4 / 2;
             maxRotationSpeed = MathHelper.PiOver4 / 2;
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.NonPremultiplied;
             DrawOrder = 100;
         }
 

@@ -9,9 +9,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using SolnoVo.General;
 using SolnoVo.Core;
-using SolnoVo.Mediator;
 
 namespace SolnoVo
 {
