@@ -16,7 +16,7 @@ namespace SolnoVo
         public readonly float BloomThreshold;
 
         // Glow spread in pixels of the half-size bright image. The image is halved until its
-        // texels are at least this large, then scaled back up.
+        // texels are at least twice this large, then scaled back up.
         public readonly float BlurAmount;
 
         // Strength of the glow added over the frame. Values above 1 add the glow more than once.

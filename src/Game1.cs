@@ -137,6 +137,8 @@ namespace SolnoVo
             graphics.PreferredBackBufferWidth = Width;  //drawing surface width
             graphics.PreferredBackBufferHeight = Height;  //drawing surface height
             graphics.PreferMultiSampling = true;
+            // MonoGame asks for 32 samples, which GL drivers refuse; 4 is what they offer.
+            graphics.PreparingDeviceSettings += (s, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
             
             bloom = new BloomComponent(this);
             this.Components.Add(bloom);
