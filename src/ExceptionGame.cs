@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -23,6 +25,11 @@ namespace SolnoVo
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
             Content.RootDirectory = "Content";
+            // MonoGame keeps the failed game's GL context in a static list and deletes it once the
+            // next game draws, after SDL has closed its display, which crashes. It went with the
+            // failed game's window, so it is dropped from the list.
+            IList staleContexts = (IList)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
+            staleContexts?.Clear();
             Logger.add(exception.ToString());
             Logger.compile();
         }

@@ -1479,7 +1479,7 @@ namespace SolnoVo
         // target was cleared to black. The result therefore depends on what alpha the earlier
         // lights have written into the map: the alpha channel blends apart (One, Zero), so each
         // light writes its own alpha over what was there.
-        private static readonly BlendState lightMapBlend = new BlendState
+        private readonly BlendState lightMapBlend = new BlendState
         {
             ColorWriteChannels = ColorWriteChannels.All,
             ColorSourceBlend = Blend.DestinationAlpha,
@@ -1493,7 +1493,7 @@ namespace SolnoVo
         // The colour blending of MultiplyWithLightmap. Source Zero and destination SourceColor
         // must stay for this to be a pure multiply. Any other pair would add the light map on top
         // of the scene instead of darkening it. Alpha is blended with the same factors.
-        private static readonly BlendState multiplyBlend = new BlendState
+        private readonly BlendState multiplyBlend = new BlendState
         {
             ColorSourceBlend = Blend.Zero,
             ColorDestinationBlend = Blend.SourceColor,
