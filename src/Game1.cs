@@ -851,7 +851,9 @@ namespace SolnoVo
             // pads are missing, the highest-numbered one is reported. Unpausing is left to the
             // game's own menu. Player 1 without a pad plays on keyboard and mouse, so pad 1 pauses
             // only in the frame it is lost, and after unpausing player 1 goes on with the keyboard.
-            controllerDisconnected = -1;
+            // Its message stays while that pause lasts and the pad is still gone.
+            if (controllerDisconnected != 1 || !actionScene.Paused || gamepadState1.IsConnected)
+                controllerDisconnected = -1;
             if (this.activeScene == actionScene && pauseDelay == 0)
             {
                 if (player1Enabled == true && oldGamePadState1.IsConnected && gamepadState1.IsConnected == false)

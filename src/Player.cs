@@ -362,7 +362,7 @@ namespace SolnoVo
 
             gunType = 0;
 
-            // Two each, so four players never need more than the 8 flares in FlareManager's pool.
+            // Two each: the 8 flares in FlareManager's pool shared by four players.
             setNumFlares(2);
 
             shotFired = 0;
@@ -2939,10 +2939,6 @@ namespace SolnoVo
             }
 
             attemptingToBuild = -1;
-            // This flag makes the path check treat this barrier as a forcefield before it is one.
-            // Its open sides must then reach the objective too. It is cleared once the check stops
-            // waiting.
-            barrierToUpgrade.checkingUpgradeToForcefield = true;
 
             if (!pathfindingInProgress)
             {
@@ -2957,6 +2953,11 @@ namespace SolnoVo
                     return;
                 }
             }
+
+            // This flag makes the path check treat this barrier as a forcefield before it is one.
+            // Its open sides must then reach the objective too. It is cleared once the check stops
+            // waiting; a refusal above leaves it unset.
+            barrierToUpgrade.checkingUpgradeToForcefield = true;
 
             bool pathCheckResult = checkPathsToObjective(continued);
 
@@ -3089,6 +3090,11 @@ namespace SolnoVo
             }
 
             FlareManager fm = (FlareManager)Game.Services.GetService(typeof(FlareManager));
+            // A flare spent with the pool full would never be lit, so it would never come back.
+            if (fm.flaresLeft() == 0)
+            {
+                return;
+            }
             Vector2 spawnPoint = Helper.RotatePoints(getCenterPoint(), spriteRotation, new Vector2(getLeadPoint().X, getLeadPoint().Y - 115f));
 
             fm.addFlare(spawnPoint, spriteRotation, playerIndex);

@@ -74,11 +74,17 @@ namespace SolnoVo.Tests
         /// </summary>
         public void Play()
         {
-            using (this)
+            try
             {
-                Run();
+                using (this)
+                {
+                    Run();
+                }
             }
-            ((IList)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            finally
+            {
+                ((IList)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            }
         }
 
         protected override void Update(GameTime gameTime)
