@@ -53,10 +53,10 @@ namespace SolnoVo
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice.Clear(Color.Black);
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             string text = "An error has occurred (written to log.txt):\n\n" + exception.GetType().Name + ": " + exception.Message
                 + "\n\n" + exception.StackTrace + "\n\nPress Escape or Back to exit.";
-            spriteBatch.DrawString(font, text, new Vector2(40, 40), Color.White, 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(font, text, new Vector2(40, 40), Color.White);
             spriteBatch.End();
             base.Draw(gameTime);
         }
