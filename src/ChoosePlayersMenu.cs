@@ -12,7 +12,8 @@ namespace SolnoVo
     /// any pad, goes on to the skill level once at least one player has joined. B or Escape from
     /// a player who has not joined, or Back on any pad, returns to the start menu, or to the game
     /// when the scene was opened from the pause menu. Joining sets game.player1Enabled to
-    /// player4Enabled, which ActionScene.ReInit reads when the next game starts.
+    /// player4Enabled, which ActionScene.ReInit reads when the next game starts; in a running
+    /// game the player also enters or leaves that game at once.
     /// </summary>
     public class ChoosePlayersMenu : DrawableGameComponent
     {
@@ -148,6 +149,22 @@ namespace SolnoVo
                 case 1: game.player2Enabled = value; break;
                 case 2: game.player3Enabled = value; break;
                 default: game.player4Enabled = value; break;
+            }
+
+            // In a running game a player who joins is started the way ReInit starts one for a new
+            // game, and one who leaves is taken out of it.
+            if (game.gameInProgress)
+            {
+                Player thePlayer = ((PlayerManager)Game.Services.GetService(typeof(PlayerManager))).GetPlayer(playerIndices[player]);
+                if (value)
+                {
+                    thePlayer.Reset();
+                    thePlayer.exists = true;
+                }
+                else
+                {
+                    thePlayer.destroyObject();
+                }
             }
         }
 

@@ -120,6 +120,39 @@ namespace SolnoVo.Tests
             Assert.Equal(fullLife, life);
         }
 
+        // Guards Change Players in a running game: from the pause menu, player 2 joins with A on
+        // pad 2 and is in the game once it is resumed; the same way with B, player 2 leaves it.
+        [Fact]
+        public void ChangePlayersInPlayReachesTheRunningGame()
+        {
+            var g = new TestGame();
+            IntPtr pad2 = IntPtr.Zero;
+            bool joined = false, left = true, paused = true;
+            g.At(2, () => pad2 = VirtualPad.Attach());
+            int played = NewGameOnPad(g, 10, 0);
+            // Pause (Start), down to "Change Players", A; pad 2's button; Start to the skill
+            // level, A back to the paused game, up to "Resume Game", A.
+            for (int i = 0; i < 2; i++)
+            {
+                int at = played + 80 + 200 * i;
+                TestGame.Buttons pad2Button = i == 0 ? TestGame.Buttons.A : TestGame.Buttons.B;
+                g.Tap(at, TestGame.Buttons.Start).Tap(at + 20, TestGame.Buttons.DPadDown).Tap(at + 40, TestGame.Buttons.A)
+                 .At(at + 70, () => VirtualPad.SetButton(pad2, pad2Button, true))
+                 .At(at + 75, () => VirtualPad.SetButton(pad2, pad2Button, false))
+                 .Tap(at + 100, TestGame.Buttons.Start).Tap(at + 130, TestGame.Buttons.A)
+                 .Tap(at + 160, TestGame.Buttons.DPadUp).Tap(at + 180, TestGame.Buttons.A);
+            }
+            g.At(played + 275, () =>
+            {
+                joined = Players(g).GetPlayer(PlayerIndex.Two).exists;
+                paused = g.actionScene.Paused;
+            });
+            g.At(played + 475, () => left = Players(g).GetPlayer(PlayerIndex.Two).exists).Play();
+            Assert.False(paused);
+            Assert.True(joined);
+            Assert.False(left);
+        }
+
         // Guards player 1 on keyboard and mouse: with no pad, Enter goes through the whole chain,
         // play is not paused for "Controller 1 disconnected", and D moves player 1.
         [Fact]
