@@ -58,6 +58,7 @@ namespace SolnoVo
             nextWindSound = (int)Helper.RandomBetween(120.0f, 5000.0f);
             timeElapsed = 3000;
             curPlayingType = 2;
+            playTransitionPeriod = false;
 
             
             stopAllAmbience();
@@ -138,7 +139,7 @@ namespace SolnoVo
 
                         playRandomDaySounds(maxVolume * (1 - timePeriod));
                     }
-                    if (timeElapsed < 3000)
+                    else
                     {
                         // Day sounds keep playing, fading out, through the whole fade into night.
                         playRandomDaySounds(game.soundVolume * (1 - (timeElapsed / 3000.0F)));
@@ -213,7 +214,9 @@ namespace SolnoVo
             if (timeElapsed == 3000 - 1)
             {
                 // Stopped on the last fade frame, when the fade has brought its volume near zero.
+                // The dawn transition is then over.
                 game.soundLoopInstance[0].Stop();
+                playTransitionPeriod = false;
             }
 
             if (timeElapsed < 3000)

@@ -90,7 +90,7 @@ namespace SolnoVo
             {
                 // Type 0 takes a random frame from 0 up to 19, so frame 20 stays kept for the
                 // floor light.
-                activeFrame = (int)Helper.RandomBetween(0, 20 - 1);
+                activeFrame = (int)Helper.RandomBetween(0, 20);
             }
             else
             {

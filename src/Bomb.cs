@@ -196,10 +196,9 @@ namespace SolnoVo
 
             SpriteBatch spriteBatch = (SpriteBatch)Game.Services.GetService(typeof(SpriteBatch));
             int alpha = 50;
-            // Alpha drops from 50 toward 0 over the last ten frames, e.g. life 5 gives 100 when
-            // below 10, otherwise 50.
+            // Alpha drops from 50 toward 0 over the last ten frames, e.g. life 5 gives 25.
             if (life < 10)
-            { alpha = life * 20; }
+            { alpha = life * 5; }
             Color currentColor = new Color(Color.Black, (byte)alpha);
 
             float multiplyer = 25;

@@ -99,26 +99,26 @@ namespace SolnoVo
             isDisabled = false;
             disableCount = 0;
 
-            // Charged frames by owner: One uses 2, Two uses 3, Three uses 4, Four uses 1. White
+            // Charged frames by owner: One uses 1, Two uses 2, Three uses 3, Four uses 4. White
             // leaves the frame's own colours untouched.
             if (chargedShot)
             {
                 spriteColor = Color.White;
                 if (playerOwner == PlayerIndex.One)
                 {
-                    activeFrame = 2;
+                    activeFrame = 1;
                 }
                 if (playerOwner == PlayerIndex.Two)
                 {
-                    activeFrame = 3;
+                    activeFrame = 2;
                 }
                 if (playerOwner == PlayerIndex.Three)
                 {
-                    activeFrame = 4;
+                    activeFrame = 3;
                 }
                 if (playerOwner == PlayerIndex.Four)
                 {
-                    activeFrame = 1;
+                    activeFrame = 4;
                 }
                 spriteScale = 1.0f;
             }

@@ -96,7 +96,7 @@ namespace SolnoVo
         {
             size = 20;
             distortion = 2f;
-            divisor = 0f;
+            divisor = 0.1f;
             wave = (float)Math.PI / divisor;
             life = 90;
         }
@@ -122,6 +122,12 @@ namespace SolnoVo
         }
         public override void Initialize()
         {
+            // DistortManager's Initialize calls this again after its constructor has; the shader
+            // keeps the effect clone and textures the first call made.
+            if (resolveTarget != null)
+            {
+                return;
+            }
             base.Initialize();
             // Each instance uses its own clone, so its parameter values do not change other
             // shaders made from the same effect.
@@ -199,6 +205,9 @@ namespace SolnoVo
         #endregion
         protected override void UnloadContent()
         {
+            resolveTarget.Dispose();
+            ShaderTexture.Dispose();
+            ShaderRenderTarget.Dispose();
         }
         public void DrawHUD(GameTime gameTime)
         {
@@ -207,6 +216,12 @@ namespace SolnoVo
             // blending.
             GraphicsDevice.GetBackBufferData(backBufferData);
             resolveTarget.SetData(backBufferData);
+            // From here on the shader draws resolveTarget, so the texture made in Initialize is
+            // released.
+            if (ShaderTexture != resolveTarget)
+            {
+                ShaderTexture.Dispose();
+            }
             ShaderTexture = resolveTarget;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, ripple);
 

@@ -162,9 +162,6 @@ namespace SolnoVo
 
             unFreezeCreature();
             prevRotation = spriteRotation;
-            // For a boss this returns at once. A normal enemy may get back a complete path, start
-            // an incremental search, or stay stuck until a path finder is free.
-            generatePath(false);
 
             currentFrame = manager.Frames[activeFrame];
             // Roughly half of all spawns are mirrored horizontally.
@@ -183,6 +180,10 @@ namespace SolnoVo
                 return;
             }
             initNormalEnemy();
+            // After initNormalEnemy has cleared the old path, so a path found in this call is
+            // kept. It may come back complete, start an incremental search, or leave the enemy
+            // stuck until a path finder is free.
+            generatePath(false);
         }
 
         private void initBossEnemy()

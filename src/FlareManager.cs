@@ -73,8 +73,8 @@ namespace SolnoVo
     {
       for (int i = 0; i < objects.Count; i++)
       {
-        // Only marks flares free. Their other state stays until the next ReInit.
-        objects[i].exists = false;
+        // Frees each burning flare and its light. The other state stays until the next ReInit.
+        objects[i].destroyObject();
       }
     }
 

@@ -65,7 +65,7 @@ namespace SolnoVo
                 }
                 else
                 {
-                    spriteBatch.Draw(textureFrontTexture2, new Vector2(game.Width / 2, game.Height / 2), null, Color.White, 0.0f, new Vector2(textureFrontTexture.Width / 2, textureFrontTexture.Height / 2), 1.0f, SpriteEffects.None, 1.0f);
+                    spriteBatch.Draw(textureFrontTexture2, new Vector2(game.Width / 2, game.Height / 2), null, Color.White, 0.0f, new Vector2(textureFrontTexture2.Width / 2, textureFrontTexture2.Height / 2), 1.0f, SpriteEffects.None, 1.0f);
                 }
                     
             }
@@ -79,7 +79,7 @@ namespace SolnoVo
                 }
                 else
                 {
-                    spriteBatch.Draw(textureFrontTexture2, new Vector2(game.Width / 2, game.Height / 2), null, Color.White, 0.0f, new Vector2(textureFrontTexture.Width / 2, textureFrontTexture.Height / 2), 1.0f, SpriteEffects.None, 1.0f);
+                    spriteBatch.Draw(textureFrontTexture2, new Vector2(game.Width / 2, game.Height / 2), null, Color.White, 0.0f, new Vector2(textureFrontTexture2.Width / 2, textureFrontTexture2.Height / 2), 1.0f, SpriteEffects.None, 1.0f);
                 }
             }
 

@@ -141,8 +141,8 @@ namespace SolnoVo
             buttonPushed |= (oldGamePadState3.Buttons.A == ButtonState.Pressed && currentGamePadState3.Buttons.A == ButtonState.Released);
             buttonPushed |= (oldGamePadState4.Buttons.A == ButtonState.Pressed && currentGamePadState4.Buttons.A == ButtonState.Released);
 
-            // Start counts as confirm too. The Start press that paused the game is released while
-            // paused, so its release can select the highlighted item.
+            // Start counts as confirm too. Game1 pauses on Start's release, so the press that
+            // paused the game is not seen here and does not select an item.
             buttonPushed |= (oldGamePadState1.Buttons.Start == ButtonState.Pressed && currentGamePadState.Buttons.Start == ButtonState.Released);
             buttonPushed |= (oldGamePadState2.Buttons.Start == ButtonState.Pressed && currentGamePadState2.Buttons.Start == ButtonState.Released);
             buttonPushed |= (oldGamePadState3.Buttons.Start == ButtonState.Pressed && currentGamePadState3.Buttons.Start == ButtonState.Released);

@@ -349,7 +349,7 @@ namespace SolnoVo
         /// </summary>
         public void Reset()
         {
-            // start traversing the final path from the beginning
+            // no waypoint handed out yet
             curIndex = 0;
             // clear the lists
 
@@ -372,14 +372,19 @@ namespace SolnoVo
             isBusy = false;
         }
 
+        /// <summary>
+        /// Slot 0 holds the goal, the last waypoint handed out, so the path is used up once it is
+        /// empty.
+        /// </summary>
         public bool Complete
         {
-            get { return path[curIndex] == VectorEmpty; }
+            get { return path[0] == VectorEmpty; }
         }
 
         /// <summary>
-        /// Hands out waypoints in stored order and clears each one as it goes; a finished path
-        /// returns the tile (10,10).
+        /// Hands out waypoints from the start toward the goal, that is from the last filled slot
+        /// back to slot 0, since the path is stored goal first, and clears each one as it goes; a
+        /// finished path returns the tile (10,10).
         /// </summary>
         public MapLocation GetNextWaypoint()
         {
@@ -387,12 +392,15 @@ namespace SolnoVo
             {
                 return new MapLocation(10, 10);
             }
-            // get the next node in the path and increment the count
+            // get the last filled node in the path
+            curIndex = path.Count - 1;
+            while (path[curIndex] == VectorEmpty)
+            {
+                curIndex--;
+            }
             Vector2 node = path[curIndex];
             
             removeFromPath(curIndex);
-            
-            curIndex++;
 
             return new MapLocation((int)node.X, (int)node.Y);
         }

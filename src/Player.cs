@@ -1748,12 +1748,10 @@ namespace SolnoVo
                             }
                             else
                             {
-                                // A blocked player ends the whole check. Setting the cursor to 5
-                                // also keeps the later stages from running. displayPathError reads
-                                // curPlayerPathCheck to name the player, so the value matters
-                                // there too.
+                                // A blocked player ends the whole check. The cursor stays on
+                                // that player, because displayPathError reads
+                                // curPlayerPathCheck to name them.
                                 pathToObjectiveCheckComplete = true;
-                                curPlayerPathCheck = 5;
                                 return false;
                             }
                         }
@@ -1780,7 +1778,6 @@ namespace SolnoVo
                             else
                             {
                                 pathToObjectiveCheckComplete = true;
-                                curPlayerPathCheck = 5;
                                 return false;
                             }
                         }
@@ -1807,7 +1804,6 @@ namespace SolnoVo
                             else
                             {
                                 pathToObjectiveCheckComplete = true;
-                                curPlayerPathCheck = 5;
                                 return false;
                             }
                         }
@@ -1835,7 +1831,6 @@ namespace SolnoVo
                             else
                             {
                                 pathToObjectiveCheckComplete = true;
-                                curPlayerPathCheck = 5;
                                 return false;
                             }
                         }

@@ -46,7 +46,7 @@ namespace SolnoVo
         }
         public void Stop()
         {
-            if (!isPlaying)
+            if (!isPlaying && !isPaused)
             {
                 return;
             }

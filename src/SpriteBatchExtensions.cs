@@ -17,7 +17,7 @@ public static class SpriteBatchExtensions
 
     private static string money = "$";
 
-    private static string minValueString = "$0";
+    private static string minus = "-";
 
     /// <summary>
     /// Int32.MinValue cannot be negated, so it is pre-formatted once and drawn whole.
@@ -56,17 +56,23 @@ public static class SpriteBatchExtensions
         {
             if (centerText == true)
             {
-                // This branch's width is measured from minValueString, not from the text actually
-                // drawn.
-                int minValueWidth = (int)spriteFont.MeasureString(SpriteBatchExtensions.minValueString).X;
+                // The width of the text actually drawn: "$" when shown, then the number.
+                int minValueWidth = (int)spriteFont.MeasureString(SpriteBatchExtensions.minValue).X;
+                if (moneySymbol == true)
+                {
+                    minValueWidth += (int)spriteFont.MeasureString(SpriteBatchExtensions.money).X;
+                }
                 startPosition.X = firstLetter.X - (minValueWidth / 2);
                 startPosition.Y = firstLetter.Y - (spriteFont.MeasureString(SpriteBatchExtensions.money).Y / 2);
                 position = startPosition;
             }
             
-            startPosition.X += spriteFont.MeasureString(SpriteBatchExtensions.money).X;
-            spriteBatch.DrawString(spriteFont, SpriteBatchExtensions.money, position, color);
-            position = startPosition;
+            if (moneySymbol == true)
+            {
+                startPosition.X += spriteFont.MeasureString(SpriteBatchExtensions.money).X;
+                spriteBatch.DrawString(spriteFont, SpriteBatchExtensions.money, position, color);
+                position = startPosition;
+            }
             
             startPosition.X += spriteFont.MeasureString(SpriteBatchExtensions.minValue).X;
             spriteBatch.DrawString(spriteFont, SpriteBatchExtensions.minValue, position, color);
@@ -77,6 +83,12 @@ public static class SpriteBatchExtensions
         {
             int numDigits = 0;
             int nextDigit;
+            // A negative number is drawn as "-" and its digits, after "$" when shown.
+            bool negative = value < 0;
+            if (negative)
+            {
+                value = -value;
+            }
             do
             {
                 
@@ -98,8 +110,12 @@ public static class SpriteBatchExtensions
                 {
                     widthOfString += spriteFont.MeasureString(money).X;
                 }
-                // The total width of the digits, plus "$" when shown, is found before drawing so
-                // the whole string can be centred.
+                if (negative)
+                {
+                    widthOfString += spriteFont.MeasureString(minus).X;
+                }
+                // The total width of the digits, plus "$" and "-" when shown, is found before
+                // drawing so the whole string can be centred.
                 for (int i = numDigits - 1; i >= 0; i--)
                 {
 
@@ -120,6 +136,12 @@ public static class SpriteBatchExtensions
                 position = startPosition;
             }
 
+            if (negative)
+            {
+                startPosition.X += spriteFont.MeasureString(minus).X;
+                spriteBatch.DrawString(spriteFont, minus, position, color);
+                position = startPosition;
+            }
 
             // The buffer is walked backwards to draw the most significant digit first, advancing
             // by each digit's own width.

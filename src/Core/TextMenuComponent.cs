@@ -271,9 +271,8 @@ namespace SolnoVo.Core
                 SoundHelper.PlaySound(game1Reference.soundUI[2], game1Reference.soundVolume);
                 selectedIndex++;
 
-                // Only an exact hit on Length wraps, so an index already beyond the end keeps
-                // climbing.
-                if (selectedIndex == this.TextToDraw.Length)
+                // An index at or beyond the end, left there by a shorter list, wraps to the top.
+                if (selectedIndex >= this.TextToDraw.Length)
                     selectedIndex = 0;
             }
 
@@ -372,9 +371,9 @@ namespace SolnoVo.Core
 
                 Color color;
                 if (i == SelectedIndex)
-                    color = Color.Red;
+                    color = selectedColor;
                 else
-                    color = Color.White;
+                    color = regularColor;
 
                 // With centerText, each line uses its own half-width as origin. Otherwise every
                 // line shares the widest entry's origin, so left edges line up.

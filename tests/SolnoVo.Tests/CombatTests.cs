@@ -115,6 +115,106 @@ namespace SolnoVo.Tests
             Assert.Equal(14, placed);
         }
 
+        // Charged shots: player 1's charged shot, fired with the right stick while the right
+        // trigger is held, shows player 1's frame (frame 1 of BulletBasic's five).
+        [Fact]
+        public void ChargedShotShowsItsOwnersFrame()
+        {
+            TestGame g = NewGame();
+            int[] frames = null;
+            g.At(40, () => { g.SetAxis(5, 32767); g.SetAxis(3, -32768); });
+            g.At(45, () =>
+            {
+                g.SetAxis(5, 0);
+                g.SetAxis(3, 0);
+                frames = Service<BulletManager>(g).AllBullets.Where(b => b.exists && b.chargedShot && b.playerOwner == PlayerIndex.One).Select(b => b.activeFrame).ToArray();
+            });
+            g.Play();
+            Assert.NotEmpty(frames);
+            Assert.All(frames, f => Assert.Equal(1, f));
+        }
+
+        // A bomb's blast: its ripple starts at pi / 0.1 and slows toward pi / 0.3, as the bomb
+        // shader's cycle runs; it is never infinite.
+        [Fact]
+        public void BombBlastRipplesWithinItsCycle()
+        {
+            TestGame g = NewGame();
+            float wave = float.NaN;
+            g.At(30, () => Service<BombManager>(g).addBomb(Vector2.Zero, new Vector2(300, 300), 0f, PlayerIndex.One));
+            g.At(40, () =>
+            {
+                DistortShader blast = Service<DistortManager>(g).AllObjects.First(d => d.exists);
+                wave = (float)typeof(DistortShader).GetField("wave", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(blast);
+            });
+            g.Play();
+            Assert.InRange(wave, Math.PI / 0.3, Math.PI / 0.1 + 0.001);
+        }
+
+        // An enemy whose first search ends at once (survival, player 1 beside its spawn point)
+        // keeps the path it found and is not left stuck.
+        [Fact]
+        public void EnemyKeepsAPathFoundAtOnce()
+        {
+            TestGame g = new TestGame();
+            bool complete = true, stuck = true;
+            g.At(10, () =>
+            {
+                g.gameType = (int)GameType.Survival;
+                g.player1Enabled = true;
+                g.actionScene.ReInit();
+                g.ShowScene(g.actionScene);
+            });
+            g.At(30, () =>
+            {
+                Player1(g).position = new Vector2(140, 380);
+                EnemyOne enemy = Service<EnemyOneManager>(g).AllObjects.First(c => !c.exists && !c.isStuck);
+                enemy.ReInit(new Vector2(640, 360), new Vector2(0, 380), 0f, 1, false);
+                complete = enemy.PathComplete();
+                stuck = enemy.isStuck;
+            });
+            g.Play();
+            Assert.False(complete, "the path found at once was cleared");
+            Assert.False(stuck, "the enemy was left stuck with its path found");
+        }
+
+        // A path finder's own waypoints: a path that winds through rows of walls and fills all
+        // its slots is handed out from the start to the goal, and is complete once used up.
+        [Fact]
+        public void PathFinderHandsOutAFullPathFromStartToGoal()
+        {
+            TestGame g = NewGame();
+            MapLocation first = new MapLocation(-1, -1), last = new MapLocation(-1, -1);
+            int handedOut = 0;
+            bool complete = false;
+            g.At(30, () =>
+            {
+                Map map = g.actionScene.map;
+                // Walls on every odd row, open at the right end and the left end in turn.
+                for (int y = 1; y < 17; y += 2)
+                {
+                    for (int x = 0; x < 32; x++)
+                    {
+                        map.setTileClear(new MapLocation(x, y), x == (y % 4 == 1 ? 31 : 0));
+                    }
+                }
+                PathFinderManager pfm = Service<PathFinderManager>(g);
+                PathFinder finder = pfm.pathFinders[pfm.GetOpenPathFinder()];
+                finder.FindPath(1000, new MapLocation(0, 0), new MapLocation(0, 16), false);
+                first = finder.GetNextWaypoint();
+                for (handedOut = 1; !finder.Complete; handedOut++)
+                {
+                    last = finder.GetNextWaypoint();
+                }
+                complete = finder.Complete;
+            });
+            g.Play();
+            Assert.Equal(new MapLocation(0, 0), first);
+            Assert.Equal(new MapLocation(0, 16), last);
+            Assert.Equal(PathFinder.maxPathSize, handedOut);
+            Assert.True(complete);
+        }
+
         // Lights at night: a flare and the player's flashlight reveal enemies in their light, and
         // an enemy in the dark stays hidden.
         [Fact]

@@ -63,6 +63,33 @@ namespace SolnoVo.Tests
             Assert.False(hitsWhereItWas);
         }
 
+        // Guards the money panel: a negative amount is drawn, with its sign after the "$", where
+        // DrawInt32 draws it.
+        [Fact]
+        public void NegativeMoneyIsDrawnWithItsSign()
+        {
+            var g = new TestGame();
+            float penX = -1f, signedWidth = 0f;
+            g.At(10, () =>
+            {
+                g.gameType = (int)GameType.Defense;
+                g.player1Enabled = true;
+                g.actionScene.ReInit();
+                g.ShowScene(g.actionScene);
+            })
+             .At(30, () => ((PlayerManager)g.Services.GetService(typeof(PlayerManager))).GetPlayer(PlayerIndex.One).money = -305f)
+             .At(40, () =>
+             {
+                 SpriteFont font = g.Content.Load<SpriteFont>("score");
+                 var batch = new SpriteBatch(g.GraphicsDevice);
+                 batch.Begin();
+                 penX = batch.DrawInt32(font, -305, Vector2.Zero, Color.White, true, false).X;
+                 batch.End();
+                 signedWidth = "$-305".Sum(c => font.MeasureString(c.ToString()).X);
+             }).Play();
+            Assert.Equal(signedWidth, penX, 3);
+        }
+
         // Guards SoundHelper: a sound is skipped while its cooldown runs (Game1 ticks it) and reloads it when it plays; an unloaded sound plays nothing.
         [Fact]
         public void SoundWaitsForItsCooldown()

@@ -7,9 +7,10 @@ using Xunit;
 namespace SolnoVo.Tests
 {
     /// <summary>
-    /// Issue 7's mends in play: weapon change, flares, the enemies' look-ahead, the barrier
-    /// upgrade's price and a full light pool. Each game is started as the story scene starts a new
-    /// one (ReInit, then ShowScene) with player 1 on pad 1 (or on the keyboard without a pad).
+    /// Mends in play: weapon change, flares, the night loop, the enemies' look-ahead,
+    /// the barrier upgrade's price and a full light pool. Each game is started as the story scene
+    /// starts a new one (ReInit, then ShowScene) with player 1 on pad 1 (or on the keyboard
+    /// without a pad).
     /// </summary>
     public class SlipTests
     {
@@ -82,19 +83,44 @@ namespace SolnoVo.Tests
         }
 
         // Guards the flares: a new game gives player 1 two flares, and at night A lights one from
-        // FlareManager's pool and spends it.
+        // FlareManager's pool and spends it; FlareManager's Reset puts out its light.
         [Fact]
         public void AtNightAFlareIsLitAndSpent()
         {
             var g = InPlay(true, GameType.Survival);
-            int before = -1, after = -1, lit = -1;
+            int before = -1, after = -1, lit = -1, lightsPutOut = -1;
             g.At(40, () => { g.actionScene.initiateDusk(); before = P1(g).curFlaresAvailable; })
                 .Tap(41, TestGame.Buttons.A)
                 .At(60, () => { after = P1(g).curFlaresAvailable; lit = 8 - Flares(g).flaresLeft(); })
+                .At(61, () =>
+                {
+                    LightEngine lights = (LightEngine)g.Services.GetService(typeof(LightEngine));
+                    lightsPutOut = lights.AllObjects.Count(l => l.exists);
+                    Flares(g).Reset();
+                    lightsPutOut -= lights.AllObjects.Count(l => l.exists);
+                })
                 .Play();
             Assert.Equal(2, before);
             Assert.Equal(1, after);
             Assert.Equal(1, lit);
+            Assert.Equal(1, lightsPutOut);
+        }
+
+        // Guards the night loop: after a game that reached dusk, a new game's pause and resume in
+        // daytime leave the night loop off.
+        [Fact]
+        public void NightLoopStaysOffByDayInTheNextGame()
+        {
+            var g = InPlay(true, GameType.Survival);
+            bool playing = true;
+            g.At(40, () => g.actionScene.initiateDusk())
+                .At(50, () => g.ShowScene(g.startScene))
+                .At(60, () => { g.actionScene.ReInit(); g.ShowScene(g.actionScene); })
+                .At(70, () => g.actionScene.Paused = true)
+                .At(75, () => g.actionScene.Paused = false)
+                .At(80, () => playing = g.soundLoopInstance[0].isPlaying)
+                .Play();
+            Assert.False(playing);
         }
 
         // Guards spawnFlare's full-pool case: with every flare of the pool burning, A spends
