@@ -49,8 +49,6 @@ namespace SolnoVo
         private int nodesToCheck = 0;
         private int maxNodesToCheck = 0;
 
-        private int curIndex = 0;
-
         #endregion Declarations
         #region Properties/Accessors/Mutators
 
@@ -349,8 +347,6 @@ namespace SolnoVo
         /// </summary>
         public void Reset()
         {
-            // no waypoint handed out yet
-            curIndex = 0;
             // clear the lists
 
             openList.Clear();
@@ -393,14 +389,14 @@ namespace SolnoVo
                 return new MapLocation(10, 10);
             }
             // get the last filled node in the path
-            curIndex = path.Count - 1;
-            while (path[curIndex] == VectorEmpty)
+            int index = path.Count - 1;
+            while (path[index] == VectorEmpty)
             {
-                curIndex--;
+                index--;
             }
-            Vector2 node = path[curIndex];
+            Vector2 node = path[index];
             
-            removeFromPath(curIndex);
+            removeFromPath(index);
 
             return new MapLocation((int)node.X, (int)node.Y);
         }
