@@ -283,7 +283,7 @@ namespace SolnoVo
             // barriers show black whoever the owner is.
             if (game.someoneBuilding)
             {
-                Rectangle currentFrame = new Rectangle(160, 460, 40, 40);
+                Rectangle ownerMarkerFrame = new Rectangle(160, 460, 40, 40);
                 Color theColor = Color.White;
                 if (playerOwner == PlayerIndex.One)
                 {
@@ -305,7 +305,7 @@ namespace SolnoVo
                 {
                     theColor = Color.Black;
                 }
-                theBatch.Draw(texture, position, currentFrame, theColor, 0f, new Vector2(40 / 2, 40 / 2), 1f, SpriteEffects.None, 1);
+                theBatch.Draw(texture, position, ownerMarkerFrame, theColor, 0f, new Vector2(40 / 2, 40 / 2), 1f, SpriteEffects.None, 1);
             }
         }
         /// <summary>

@@ -155,13 +155,13 @@ namespace SolnoVo
         /// </summary>
         public int NumExistingObjects()
         {
-            int i = 0;
+            int count = 0;
             for (int k = 0; k < objects.Count; k++)
             {
                 if (objects[k].exists && !objects[k].isReserved && objects[k].isPlayerSpawned)
-                    i++;
+                    count++;
             }
-            return i;
+            return count;
         }
 
         /// <summary>
@@ -169,13 +169,13 @@ namespace SolnoVo
         /// </summary>
         public int NumExistingForcefields()
         {
-            int i = 0;
+            int count = 0;
             for (int k = 0; k < objects.Count; k++)
             {
                 if (objects[k].exists && objects[k].type == 1)
-                    i++;
+                    count++;
             }
-            return i;
+            return count;
         }
 
         public override void Draw(GameTime gameTime)

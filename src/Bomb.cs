@@ -74,8 +74,8 @@ namespace SolnoVo
 
         private void SpawnDistortion()
         {
-            DistortManager distortTester = (DistortManager)Game.Services.GetService(typeof(DistortManager));
-            distortTester.addShader(position, .175f, 0);
+            DistortManager distortManager = (DistortManager)Game.Services.GetService(typeof(DistortManager));
+            distortManager.addShader(position, .175f, 0);
         }
 
         public void destroyObject()

@@ -156,10 +156,10 @@ namespace SolnoVo
                 return;
             }
             healthbarDisplayDuration--;
-            Vector2 hp = new Vector2(position.X, position.Y - 50);
+            Vector2 healthPosition = new Vector2(position.X, position.Y - 50);
             // Example: life 750 of 1000 gives 75. A negative life never reaches this line.
             float lifePercentage = (life / startingLife) * 100;
-            healthbarManager.updateHealthbar(healthbarIndex, hp, (int)lifePercentage,1.25f);
+            healthbarManager.updateHealthbar(healthbarIndex, healthPosition, (int)lifePercentage,1.25f);
             healthbarManager.getHealthbar(healthbarIndex).isVisible = true;
 
         }

@@ -374,7 +374,7 @@ namespace SolnoVo
                 // This flag is set when a boss starts attacking a barrier. It makes the later
                 // tower loops skip that boss for this frame, so a boss damages at most one
                 // structure per frame.
-                bool tempBool = false;
+                bool structureAttacked = false;
 
                 if (creature.exists && creature.life > 0)
                 {
@@ -446,7 +446,7 @@ namespace SolnoVo
                                     creature.setCreatureAttacking(barrier.position);
                                     creature.attackingCooldown = 16;
                                     barrier.life -= .5f;
-                                    tempBool = true;
+                                    structureAttacked = true;
                                 }
 
                                 // At most one barrier is handled per enemy per frame. Later
@@ -458,7 +458,7 @@ namespace SolnoVo
 
                     // Rocket towers follow the same rules as barriers. The only difference is that
                     // there is no Spikes case, and a tower's life is not checked before contact.
-                    if (!tempBool)
+                    if (!structureAttacked)
                     {
                         // Check to see if creature crossed a barrier point.
                         foreach (RocketTower barrier in rocketTowers.AllObjects)
@@ -499,7 +499,7 @@ namespace SolnoVo
                                         creature.setCreatureAttacking(barrier.position);
                                         creature.attackingCooldown = 16;
                                         barrier.life -= .5f;
-                                        tempBool = true;
+                                        structureAttacked = true;
                                     }
 
                                     break;
@@ -509,7 +509,7 @@ namespace SolnoVo
                     }
 
                     // Ice towers use the same contact rules as rocket towers.
-                    if (!tempBool)
+                    if (!structureAttacked)
                     {
                         // Check to see if creature crossed a barrier point.
                         foreach (IceTower barrier in iceTowers.AllObjects)
@@ -550,7 +550,7 @@ namespace SolnoVo
                                         creature.setCreatureAttacking(barrier.position);
                                         creature.attackingCooldown = 16;
                                         barrier.life -= .5f;
-                                        tempBool = true;
+                                        structureAttacked = true;
                                     }
 
                                     break;
@@ -560,7 +560,7 @@ namespace SolnoVo
                     }
 
                     // Laser towers use the same contact rules as rocket towers.
-                    if (!tempBool)
+                    if (!structureAttacked)
                     {
                         // Check to see if creature crossed a barrier point.
                         foreach (LaserTower barrier in laserTowers.AllObjects)
@@ -601,7 +601,7 @@ namespace SolnoVo
                                         creature.setCreatureAttacking(barrier.position);
                                         creature.attackingCooldown = 16;
                                         barrier.life -= .5f;
-                                        tempBool = true;
+                                        structureAttacked = true;
                                     }
 
                                     break;

@@ -157,7 +157,7 @@ namespace SolnoVo
             float x = font.MeasureString(TextToDraw).X;
             float y = font.MeasureString(TextToDraw).Y;
 
-            Vector2 measure = new Vector2(x / 2, y / 2);
+            Vector2 origin = new Vector2(x / 2, y / 2);
 
             spriteBatch.DrawString(
                 font,
@@ -165,7 +165,7 @@ namespace SolnoVo
                 new Vector2(position.X + 1, position.Y + 1),
                 Color.Black,
                 0,
-                measure,
+                origin,
                 Scale,
                 SpriteEffects.None,
                 0
@@ -177,7 +177,7 @@ namespace SolnoVo
                 new Vector2(position.X, position.Y),
                 Color.White,
                 0,
-                measure,
+                origin,
                 Scale,
                 SpriteEffects.None,
                 0

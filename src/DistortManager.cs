@@ -31,10 +31,10 @@ namespace SolnoVo
             // list.
             while (this.objects.Count < maxObjects)
             {
-                DistortShader pos = new DistortShader(Game, ref theEffect );
-                pos.Initialize();
-                this.objects.Add(pos);
-                pos.Index = this.objects.Count - 1;
+                DistortShader shader = new DistortShader(Game, ref theEffect );
+                shader.Initialize();
+                this.objects.Add(shader);
+                shader.Index = this.objects.Count - 1;
             }
         }
         #endregion Constructors

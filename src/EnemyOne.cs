@@ -320,7 +320,7 @@ namespace SolnoVo
         /// </summary>
         public void generatePathDefense(bool force)
         {
-            bool display = false;
+            bool quickSearch = false;
             if (life <= 0 || isDead)
                 return;
 
@@ -332,7 +332,7 @@ namespace SolnoVo
 
             if (pathfinderCooldown > 0 && pathfinderCooldownFast == 0 && !force)
             {
-                display = true;
+                quickSearch = true;
             }
 
             if (overridePathfinderCooldown > 0)
@@ -353,7 +353,7 @@ namespace SolnoVo
 
             PathFinderManager pathFinderManager = (PathFinderManager)Game.Services.GetService(typeof(PathFinderManager));
 
-            if (display)
+            if (quickSearch)
             {
                 pathFinderManager.pathFinders[curPathFinderIndex].FindPath(80, map.GetTile(position), map.GetTile(destinationTarget), false);
                 if (pathFinderManager.pathFinders[curPathFinderIndex].isBusy)
@@ -398,7 +398,7 @@ namespace SolnoVo
         /// </summary>
         public void generatePathSurvival(bool force)
         {
-            bool display = false;
+            bool quickSearch = false;
             if (life <= 0 || isDead)
                 return;
 
@@ -410,7 +410,7 @@ namespace SolnoVo
 
             if (pathfinderCooldown > 0 && pathfinderCooldownFast == 0 && !force)
             {
-                display = true;
+                quickSearch = true;
             }
 
             if (overridePathfinderCooldown > 0)
@@ -432,7 +432,7 @@ namespace SolnoVo
             PathFinderManager pathFinderManager = (PathFinderManager)Game.Services.GetService(typeof(PathFinderManager));
             // When force is true, this takes the 80-node incremental branch even if only the slow
             // cooldown is running.
-            if (display && !force)
+            if (quickSearch && !force)
             {
                 pathFinderManager.pathFinders[curPathFinderIndex].FindPath(80, map.GetTile(position), map.GetTile(destinationTarget), false);
                 if (pathFinderManager.pathFinders[curPathFinderIndex].isBusy)

@@ -201,7 +201,7 @@ namespace SolnoVo
 
             FlareSmokeParticleSystem tempFlareSmoke = (FlareSmokeParticleSystem)Game.Services.GetService(typeof(FlareSmokeParticleSystem));
 
-            Vector2 flareCenterLocation = Helper.RotatePoints(getCenterPoint(), this.spriteRotation, getLeadPoint());
+            Vector2 pointLeadPosition = Helper.RotatePoints(getCenterPoint(), this.spriteRotation, getLeadPoint());
 
             // Smoke travels opposite the flare's facing, wrapped back under 2π, e.g. rotation 4.0
             // gives 7.14, which becomes 0.86.
@@ -211,7 +211,7 @@ namespace SolnoVo
                 newDirection -= (float)(Math.PI * 2.0);
             }
 
-            tempFlareSmoke.AddParticles(flareCenterLocation, newDirection);
+            tempFlareSmoke.AddParticles(pointLeadPosition, newDirection);
 
             // A cooldown of 4 gives one burst every fifth update.
             smokeCooldown = 4;

@@ -954,7 +954,7 @@ namespace SolnoVo
         }
 
         /// <summary>
-        /// Draws the slow-power icon with an alpha pulse. With bomb = 2 the period is 200 ticks. In
+        /// Draws the slow-power icon with an alpha pulse. With fadeSpeed = 2 the period is 200 ticks. In
         /// the upper 100 ticks of each period alpha falls from 255 toward 57. In the lower 100
         /// ticks it rises from 55 toward 253. Example: slowCooldown = 150 gives 150 % 200 = 150 ≥
         /// 100, so A = 255 − 2·50 = 155.
@@ -964,15 +964,15 @@ namespace SolnoVo
             if (isSlowPower)
             {
                 Color c = Color.White;
-                int bomb = 2; // When the bomb is activated, fade in/out more quickly
-                if ((slowCooldown % (400 / bomb)) >= (200 / bomb))
+                int fadeSpeed = 2; // A larger value fades in and out more quickly
+                if ((slowCooldown % (400 / fadeSpeed)) >= (200 / fadeSpeed))
                 {
                     // The product stays at most 2·99 = 198, so the byte never wraps.
-                    c.A = (byte)(255 - bomb * (slowCooldown % (200 / bomb)));
+                    c.A = (byte)(255 - fadeSpeed * (slowCooldown % (200 / fadeSpeed)));
                 }
                 else
                 {
-                    c.A = (byte)(55 + bomb * (slowCooldown % (200 / bomb)));
+                    c.A = (byte)(55 + fadeSpeed * (slowCooldown % (200 / fadeSpeed)));
 
                 }
                 // This is a fixed sprite cell in actionTexture. The origin (28, 37) is half of the
@@ -1209,9 +1209,9 @@ namespace SolnoVo
                         //draw disconnection error
                         if (controllerDisconnected != -1)
                         {
-                            string[] DplayerString = { "Controller " + controllerDisconnected.ToString() + " disconnected" };
-                            this.drawBackground(DplayerString, new Vector2(Width / 2, 200));
-                            this.drawText(DplayerString, new Vector2(Width / 2, 200), true);
+                            string[] disconnectMessage = { "Controller " + controllerDisconnected.ToString() + " disconnected" };
+                            this.drawBackground(disconnectMessage, new Vector2(Width / 2, 200));
+                            this.drawText(disconnectMessage, new Vector2(Width / 2, 200), true);
                         }
 
                         //draw floating text

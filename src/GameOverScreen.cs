@@ -91,7 +91,7 @@ namespace SolnoVo
                 drawText(new Vector2(game.Width / 2, game.Height / 2 - 100), "Game Over", 1f);
                 // RoundManager has to be registered as a service. The round number shown comes
                 // from it.
-                RoundManager gameManager = (RoundManager)Game.Services.GetService(typeof(RoundManager)); 
+                RoundManager roundManager = (RoundManager)Game.Services.GetService(typeof(RoundManager)); 
                 string gameType = "";
                 // Only types 0 and 1 have names. Any other value leaves the mode blank in the
                 // subtitle.
@@ -108,19 +108,19 @@ namespace SolnoVo
                 // round line at all.
                 if (game.skillLevel == 0)
                 {
-                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Easy " + gameType + " - Round " + gameManager.roundNum, .75f);
+                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Easy " + gameType + " - Round " + roundManager.roundNum, .75f);
                 }
                 if (game.skillLevel == 1)
                 {
-                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Normal " + gameType + " - Round " + gameManager.roundNum, .75f);
+                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Normal " + gameType + " - Round " + roundManager.roundNum, .75f);
                 }
                 if (game.skillLevel == 2)
                 {
-                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Hard " + gameType + " - Round " + gameManager.roundNum, .75f);
+                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Hard " + gameType + " - Round " + roundManager.roundNum, .75f);
                 }
                 if (game.skillLevel == 3)
                 {
-                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Nightmare " + gameType + " - Round " + gameManager.roundNum, .75f);
+                    drawText(new Vector2(game.Width / 2, game.Height / 2 - 75), "Nightmare " + gameType + " - Round " + roundManager.roundNum, .75f);
                 }
 
                 // draw scores
@@ -186,7 +186,7 @@ namespace SolnoVo
                        
             if (playersInGame > 0)
             {
-                string[] menuItems = { ""};
+                string[] winnerMessage = { ""};
                 Color winnerColor = Color.White;
 	            // For each place, players are checked in order 1 to 4 and the loop stops at the
 	            // first match. On equal scores, the lower player number takes the earlier slot and
@@ -206,7 +206,7 @@ namespace SolnoVo
 				            // count is the next free slot in drawLocations. It reaches at most 4,
 				            // one for each place drawn.
 				            count++;
-                            menuItems[0] = "Player 1 did the most damage!";
+                            winnerMessage[0] = "Player 1 did the most damage!";
                             winnerColor = Color.Red;
 				            p1_drawn = true;
 				            break;
@@ -219,7 +219,7 @@ namespace SolnoVo
 			            {
 				            SpriteBatchExtensions.DrawInt32(spriteBatch, font, (int)playerManager.GetPlayer(PlayerIndex.Two).score, drawLocations[count], Color.Blue, false, true);
 				            count++;
-                            menuItems[0] = "Player 2 did the most damage!";
+                            winnerMessage[0] = "Player 2 did the most damage!";
                             winnerColor = Color.Blue;
 				            p2_drawn = true;
 				            break;
@@ -232,7 +232,7 @@ namespace SolnoVo
 			            {
 				            SpriteBatchExtensions.DrawInt32(spriteBatch, font, (int)playerManager.GetPlayer(PlayerIndex.Three).score, drawLocations[count], new Color(0,255,0), false, true);
 				            count++;
-                            menuItems[0] = "Player 3 did the most damage!";
+                            winnerMessage[0] = "Player 3 did the most damage!";
                             winnerColor = new Color(0, 255, 0);
 				            p3_drawn = true;
 				            break;
@@ -245,7 +245,7 @@ namespace SolnoVo
 			            {
 				            SpriteBatchExtensions.DrawInt32(spriteBatch, font, (int)playerManager.GetPlayer(PlayerIndex.Four).score, drawLocations[count], Color.Yellow, false, true);
 				            count++;
-                            menuItems[0] = "Player 4 did the most damage!";
+                            winnerMessage[0] = "Player 4 did the most damage!";
                             winnerColor = Color.Yellow;
 				            p4_drawn = true;
 				            break;
@@ -260,11 +260,11 @@ namespace SolnoVo
                 {
                     // The message is drawn at a fixed y of 550, not relative to the screen height
                     // like the rest of the panel.
-                    textManager.updateText(0, new Vector2(game.Width / 2, 550), menuItems, winnerColor, 500);
+                    textManager.updateText(0, new Vector2(game.Width / 2, 550), winnerMessage, winnerColor, 500);
                 }
                 else
                 {
-                    textManager.updateText(0, new Vector2(game.Width / 2, 550), menuItems, winnerColor, 0);
+                    textManager.updateText(0, new Vector2(game.Width / 2, 550), winnerMessage, winnerColor, 0);
                 }
                 textManager.DrawHUD(gameTime);
             }
@@ -429,15 +429,15 @@ namespace SolnoVo
             // the text stays centred on position at any scale.
             float width = font.MeasureString(TextToDraw).X;
             float height = font.MeasureString(TextToDraw).Y;
-            Vector2 Top_Center = new Vector2(width / 2, height / 2);
+            Vector2 origin = new Vector2(width / 2, height / 2);
             // A black copy drawn one pixel down and to the right comes first, so the white text
             // drawn next sits on top of it as a drop shadow.
             spriteBatch.DrawString(font, TextToDraw,
             new Vector2(position.X + 1, position.Y + 1),
-            Color.Black, 0.0f, Top_Center, Scale, SpriteEffects.None, 0.0f);
+            Color.Black, 0.0f, origin, Scale, SpriteEffects.None, 0.0f);
             spriteBatch.DrawString(font, TextToDraw,
             new Vector2(position.X, position.Y),
-            Color.White, 0.0f, Top_Center, Scale, SpriteEffects.None, 0.0f);
+            Color.White, 0.0f, origin, Scale, SpriteEffects.None, 0.0f);
         }
     }
 }

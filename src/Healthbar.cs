@@ -92,8 +92,7 @@ namespace SolnoVo
 
         private Vector2 getCenterPoint()
         {
-            Vector2 position2 = new Vector2(position.X, position.Y);
-            return position2;
+            return new Vector2(position.X, position.Y);
         }
 
         public int Index

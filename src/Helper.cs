@@ -182,9 +182,9 @@ namespace SolnoVo
         public static Vector2 RotatePoints(Vector2 origin, float radians, Vector2 rotationPoint)
         {
             Matrix rotation = Matrix.CreateRotationZ(radians);
-            Vector2 vector2 = Vector2.Transform(rotationPoint - origin, rotation);
-            vector2 += origin;
-            return vector2;
+            Vector2 rotatedPoint = Vector2.Transform(rotationPoint - origin, rotation);
+            rotatedPoint += origin;
+            return rotatedPoint;
         }
 
         public static Rectangle CalculateBoundingRectangle(Rectangle rectangle, float radians)

@@ -30,11 +30,11 @@ namespace SolnoVo
 
       while (objects.Count < maxObjects)
       {
-        IceTower towerManager = new IceTower(base.Game, ref theTexture);
-        towerManager.Initialize();
-        objects.Add(towerManager);
+        IceTower tower = new IceTower(base.Game, ref theTexture);
+        tower.Initialize();
+        objects.Add(tower);
         // Index always matches the position in the list.
-        towerManager.Index = objects.Count - 1; //So that the objects know where they are
+        tower.Index = objects.Count - 1; //So that the objects know where they are
       }
     }
 

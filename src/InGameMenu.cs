@@ -49,16 +49,14 @@ namespace SolnoVo
         {
             // The cast truncates toward zero, so a volume of 0.996 shows as 99%. The percentage
             // only rounds up to 100 once the value is clamped to exactly 1.0.
-            int quality = (int)(game.soundVolume * 100f);
-            String quality_str = "Effect Volume: " + quality + "%";
-            return quality_str;
+            int volumePercent = (int)(game.soundVolume * 100f);
+            return "Effect Volume: " + volumePercent + "%";
         }
 
         protected String musicString()
         {
-            int quality = (int)(game.musicVolume * 100f);
-            String quality_str = "Music Volume: " + quality + "%";
-            return quality_str;
+            int volumePercent = (int)(game.musicVolume * 100f);
+            return "Music Volume: " + volumePercent + "%";
         }
 
         public override void Initialize()

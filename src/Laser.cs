@@ -169,9 +169,9 @@ namespace SolnoVo
 			{
 				// Puts the enemy centre into the beam's own frame. A hit lies on the negative-Y
 				// side of the tip and within 40 px of the beam's axis.
-				Vector2 positionRotatedToTankRotation = Helper.RotatePoints(laserEndPoint, -1 * this.spriteRotation, enemyCenter);
-				positionRotatedToTankRotation -= laserEndPoint;
-				if(positionRotatedToTankRotation.Y < 0 && positionRotatedToTankRotation.X > -40 && positionRotatedToTankRotation.X < 40)
+				Vector2 enemyInBeamFrame = Helper.RotatePoints(laserEndPoint, -1 * this.spriteRotation, enemyCenter);
+				enemyInBeamFrame -= laserEndPoint;
+				if(enemyInBeamFrame.Y < 0 && enemyInBeamFrame.X > -40 && enemyInBeamFrame.X < 40)
 				{
 					// Set only on a hit; a miss leaves the previous location in place.
 					this.lastCollisionLocation = enemyCenter;

@@ -90,13 +90,13 @@ namespace SolnoVo
         /// Returns the slot index of the armed light. When the pool is full nothing is armed and -1
         /// is returned.
         /// </summary>
-        public int addNewLight(Color color, float range, Vector2 position, int startLight)
+        public int addNewLight(Color color, float range, Vector2 position, int startLife)
         {
             int lightToUse = FindUsableObject();
             if(lightToUse != -1)
             {
 
-                lights[lightToUse].ReInit(color, range, position, 0, startLight, false);
+                lights[lightToUse].ReInit(color, range, position, 0, startLife, false);
                 lights[lightToUse].Index = lightToUse;
                 return lights[lightToUse].Index;
             }
@@ -106,7 +106,7 @@ namespace SolnoVo
         {
             return addNewLight(color, range, position, type, rotation, -1);
         }
-        public int addNewLight(Color color, float range, Vector2 position, int type, float rotation, int startLight)
+        public int addNewLight(Color color, float range, Vector2 position, int type, float rotation, int startLife)
         {
             int lightToUse = FindUsableObject();
             if (lightToUse != -1)

@@ -114,7 +114,7 @@ namespace SolnoVo
 
         //Light Effect
         protected int lightIndex = -1;
-        protected int lightIndex2 = -1;
+        protected int glowLightIndex = -1;
 
         //gun settings
         public int gunType = 0;
@@ -295,11 +295,11 @@ namespace SolnoVo
                 lightIndex = -1;
             }
 
-            if (lightIndex2 != -1)
+            if (glowLightIndex != -1)
             {
                 LightEngine le = (LightEngine)Game.Services.GetService(typeof(LightEngine));
-                le.destroyLight(lightIndex2);
-                lightIndex2 = -1;
+                le.destroyLight(glowLightIndex);
+                glowLightIndex = -1;
             }
 
             if (playerIndex == PlayerIndex.One)
@@ -358,7 +358,7 @@ namespace SolnoVo
             healthbarDisplayDuration = 0;
 
             lightIndex = -1;
-            lightIndex2 = -1;
+            glowLightIndex = -1;
 
             gunType = 0;
 
@@ -683,9 +683,9 @@ namespace SolnoVo
 
             Vector2 healthPosition = new Vector2(position.X, position.Y - 50);
             // This is shown as a percentage of starting life. For example 250 of 500 gives 50.
-            float healthBarManager = life / startingLife * 100f;
+            float healthPercent = life / startingLife * 100f;
 
-            healthbarManager.updateHealthbar(healthbarIndex, healthPosition, (int)healthBarManager, 1.25f);
+            healthbarManager.updateHealthbar(healthbarIndex, healthPosition, (int)healthPercent, 1.25f);
             healthbarManager.getHealthbar(healthbarIndex).isVisible = true;
         }
 
@@ -747,13 +747,13 @@ namespace SolnoVo
                 le.updateLight(lightIndex, Color.White, 450f, lightPos, 1, spriteRotation);
             }
 
-            if (lightIndex2 == -1)
+            if (glowLightIndex == -1)
             {
-                lightIndex2 = le.addNewLight(Color.Gray, 100f, position);
+                glowLightIndex = le.addNewLight(Color.Gray, 100f, position);
             }
             else
             {
-                le.updateLight(lightIndex2, Color.Gray, 100f, position);
+                le.updateLight(glowLightIndex, Color.Gray, 100f, position);
             }
         }
 
@@ -1406,11 +1406,11 @@ namespace SolnoVo
                 lightIndex = -1;
             }
 
-            if (lightIndex2 != -1)
+            if (glowLightIndex != -1)
             {
                 LightEngine le = (LightEngine)Game.Services.GetService(typeof(LightEngine));
-                le.destroyLight(lightIndex2);
-                lightIndex2 = -1;
+                le.destroyLight(glowLightIndex);
+                glowLightIndex = -1;
             }
 
             // Blood and the death sound are only played in the action scene.
@@ -1436,9 +1436,9 @@ namespace SolnoVo
                 pitch = 1f;
 
             // The cast truncates, so this picks sound 15 or 16.
-            int playerValue = (int)Helper.RandomBetween(15f, 16.9f);
+            int soundIndex = (int)Helper.RandomBetween(15f, 16.9f);
 
-            SoundHelper.PlaySound(game.soundEngine[playerValue], game.soundVolume, volume, pitch, pan);
+            SoundHelper.PlaySound(game.soundEngine[soundIndex], game.soundVolume, volume, pitch, pan);
         }
 
         private void UpdateAI()
@@ -3147,8 +3147,8 @@ namespace SolnoVo
             LaserManager lm = (LaserManager)Game.Services.GetService(typeof(LaserManager));
 
             float bulletRotation = spriteRotation;
-            Vector2 tempPosition2 = getLeadPoint();
-            Vector2 pointLeadPosition = Helper.RotatePoints(getCenterPoint(), spriteRotation, new Vector2(tempPosition2.X, tempPosition2.Y - 150f));
+            Vector2 leadPoint = getLeadPoint();
+            Vector2 pointLeadPosition = Helper.RotatePoints(getCenterPoint(), spriteRotation, new Vector2(leadPoint.X, leadPoint.Y - 150f));
 
             float moveMag = 20f;
             Vector2 laserVelocity = moveMag * Helper.RotationToVector2(bulletRotation);
@@ -3179,8 +3179,8 @@ namespace SolnoVo
             }
 
             float bulletRotation = spriteRotation;
-            Vector2 tempPosition2 = getLeadPoint();
-            Vector2 pointLeadPosition = Helper.RotatePoints(getCenterPoint(), spriteRotation, new Vector2(tempPosition2.X, tempPosition2.Y - 150f));
+            Vector2 leadPoint = getLeadPoint();
+            Vector2 pointLeadPosition = Helper.RotatePoints(getCenterPoint(), spriteRotation, new Vector2(leadPoint.X, leadPoint.Y - 150f));
 
             float moveMag = 20f;
             Vector2 laserVelocity = moveMag * Helper.RotationToVector2(bulletRotation);
@@ -3283,9 +3283,7 @@ namespace SolnoVo
 
         private Vector2 getCenterPoint()
         {
-            Vector2 leadPosition = new Vector2(position.X, position.Y);
-
-            return leadPosition;
+            return new Vector2(position.X, position.Y);
         }
 
         private SolnoVo.Core.GameScene getActionScene()
@@ -3405,10 +3403,8 @@ namespace SolnoVo
             Vector2 textPosition =
                 new Vector2(position.X, position.Y - ((TextToDraw.Length - 1) * lineSeperation / 2));
 
-            Color tempColor;
             for (int i = 0; i < TextToDraw.Length; i++)
             {
-                tempColor = color;
                 // With centerText each line is centred on its own width. Otherwise all lines share
                 // the widest line's origin.
                 if (centerText)
@@ -3418,7 +3414,7 @@ namespace SolnoVo
                         new Vector2(curVector.X / 2f, curVector.Y / 2f),
                         0.5f, SpriteEffects.None, 1f);
                 spriteBatch.DrawString(font, TextToDraw[i], new Vector2(textPosition.X, textPosition.Y),
-                        new Color(tempColor.R, tempColor.G, tempColor.B, (byte)255), 0f,
+                        new Color(color.R, color.G, color.B, (byte)255), 0f,
                         new Vector2(curVector.X / 2f, curVector.Y / 2f),
                         0.5f, SpriteEffects.None, 1f);
                 textPosition = new Vector2(textPosition.X, textPosition.Y + lineSeperation);

@@ -610,12 +610,11 @@ namespace SolnoVo
 
             // for the most part these all cancel out now, except for the people whose crazy amount of upgrades
             // makes the level almost not matter
-            float deltaRoundCurrency = defaultRoundCurrency;
             // Currency paid per hit, so that killing a round's whole wave pays about
             // defaultRoundCurrency. Example: level 10, 25 enemies, 0 bosses gives 4000 / 250 = 16
             // per hit. The divisor is zero if both counts are zero or enemyLevel is zero, which
             // gives float infinity or NaN rather than an exception.
-            hitCurrency = deltaRoundCurrency / (enemyLevel*numEnemyOne + (enemyLevel/2)*numBoss);
+            hitCurrency = defaultRoundCurrency / (enemyLevel*numEnemyOne + (enemyLevel/2)*numBoss);
 
             // display round text unless the game has been beaten
             if (roundNum != 0 && roundNum != 40)
@@ -948,7 +947,6 @@ namespace SolnoVo
             // draw actual text
             for (int i = 0; i < TextToDraw.Length; i++)
             {
-                Color clr = color;
                 // When centring, each line uses its own width as origin. Otherwise every line
                 // shares the widest line's origin, which aligns their left edges.
                 if (centerText)
@@ -971,7 +969,7 @@ namespace SolnoVo
                     font,
                     TextToDraw[i],
                     new Vector2(currentPosition.X, currentPosition.Y),
-                    new Color(clr.R, clr.G, clr.B, (byte)255), 0,
+                    new Color(color.R, color.G, color.B, (byte)255), 0,
                     new Vector2(longestString.X / 2, longestString.Y / 2),
                     .5f,
                     SpriteEffects.None, 1.0f);

@@ -147,17 +147,16 @@ namespace SolnoVo
 
             // FPS counter
             Vector2 fpsPosition = new Vector2(200, 250);
-            // halfHeight is the full height of one "x" glyph. The text sits two glyph heights
+            // glyphHeight is the full height of one "x" glyph. The text sits two glyph heights
             // below fpsPosition, with a black copy 1 pixel right and down as a shadow.
             if (game.calculateFPS)
             {
                 string s = "x";
-                float halfWidth = font.MeasureString(s).X ;
-                float halfHeight = font.MeasureString(s).Y ;
+                float glyphHeight = font.MeasureString(s).Y ;
                 s = String.Format("FPS: {0}", game.fps);
                 // Draw the string
-                spriteBatch.DrawString(font, s, new Vector2(fpsPosition.X + 1, fpsPosition.Y + 1 + halfHeight*2), Color.Black);
-                spriteBatch.DrawString(font, s, new Vector2(fpsPosition.X, fpsPosition.Y + halfHeight*2), fontColor);
+                spriteBatch.DrawString(font, s, new Vector2(fpsPosition.X + 1, fpsPosition.Y + 1 + glyphHeight*2), Color.Black);
+                spriteBatch.DrawString(font, s, new Vector2(fpsPosition.X, fpsPosition.Y + glyphHeight*2), fontColor);
             }
 
             base.Draw(gameTime);

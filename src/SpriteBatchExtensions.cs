@@ -29,7 +29,7 @@ public static class SpriteBatchExtensions
     /// this unusable from more than one thread at a time.
     /// </summary>
     private static string[] charBuffer = new string[10];
-    private static float[] xposBuffer = new float[10];
+    private static float[] widthBuffer = new float[10];
 
     public static Vector2 DrawInt32(this SpriteBatch spriteBatch, SpriteFont spriteFont, int value, Vector2 position, Color color, bool moneySymbol, bool centerText)
 
@@ -97,7 +97,7 @@ public static class SpriteBatchExtensions
                 nextDigit = value % 10;
                 value /= 10;
                 charBuffer[numDigits] = SpriteBatchExtensions.digits[nextDigit];
-                xposBuffer[numDigits] = spriteFont.MeasureString(SpriteBatchExtensions.digits[nextDigit]).X;
+                widthBuffer[numDigits] = spriteFont.MeasureString(SpriteBatchExtensions.digits[nextDigit]).X;
                 
                 numDigits++;
             } while (value > 0);
@@ -119,7 +119,7 @@ public static class SpriteBatchExtensions
                 for (int i = numDigits - 1; i >= 0; i--)
                 {
 
-                    widthOfString += xposBuffer[i];
+                    widthOfString += widthBuffer[i];
                 }
 
                 startPosition.X = firstLetter.X - (widthOfString / 2);
@@ -147,7 +147,7 @@ public static class SpriteBatchExtensions
             // by each digit's own width.
             for (int i = numDigits - 1; i >= 0; i--)
             {
-                startPosition.X += xposBuffer[i];
+                startPosition.X += widthBuffer[i];
                 spriteBatch.DrawString(spriteFont, charBuffer[i], position, color);
                 position = startPosition;
             }

@@ -127,11 +127,11 @@ namespace SolnoVo
 
             // Half the measured size is used as the origin, so the position marks the centre of
             // the text.
-            Vector2 v2 = new Vector2(x/2, y/2);
+            Vector2 origin = new Vector2(x/2, y/2);
             //draw the shaded text
-            spriteBatch.DrawString(font, TextToDraw, new Vector2(position.X + 1, position.Y + 1), Color.Black, 0.0f, v2, Scale, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(font, TextToDraw, new Vector2(position.X + 1, position.Y + 1), Color.Black, 0.0f, origin, Scale, SpriteEffects.None, 0.0f);
             //draw the text
-            spriteBatch.DrawString(font, TextToDraw, new Vector2(position.X, position.Y), Color.White, 0.0f, v2, Scale, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(font, TextToDraw, new Vector2(position.X, position.Y), Color.White, 0.0f, origin, Scale, SpriteEffects.None, 0.0f);
         }
 
         //for drawing text

@@ -192,10 +192,10 @@ namespace SolnoVo.Core
         public override void Update(GameTime gameTime)
         {
             // Read the keyboard and gamepad.
-            GamePadState worldGamePadState1 = GamePad.GetState(PlayerIndex.One);
-            GamePadState worldGamePadState2 = GamePad.GetState(PlayerIndex.Two);
-            GamePadState worldGamePadState3 = GamePad.GetState(PlayerIndex.Three);
-            GamePadState worldGamePadState4 = GamePad.GetState(PlayerIndex.Four);
+            GamePadState currentGamePadState1 = GamePad.GetState(PlayerIndex.One);
+            GamePadState currentGamePadState2 = GamePad.GetState(PlayerIndex.Two);
+            GamePadState currentGamePadState3 = GamePad.GetState(PlayerIndex.Three);
+            GamePadState currentGamePadState4 = GamePad.GetState(PlayerIndex.Four);
 
             KeyboardState keyboardState = Keyboard.GetState();
 
@@ -210,56 +210,56 @@ namespace SolnoVo.Core
 
             menuDownPressed |=
                 (oldGamePadState1.DPad.Down == ButtonState.Pressed)
-                && (worldGamePadState1.DPad.Down == ButtonState.Released);
+                && (currentGamePadState1.DPad.Down == ButtonState.Released);
             menuDownPressed |=
                 (oldGamePadState2.DPad.Down == ButtonState.Pressed)
-                && (worldGamePadState2.DPad.Down == ButtonState.Released);
+                && (currentGamePadState2.DPad.Down == ButtonState.Released);
             menuDownPressed |=
                 (oldGamePadState3.DPad.Down == ButtonState.Pressed)
-                && (worldGamePadState3.DPad.Down == ButtonState.Released);
+                && (currentGamePadState3.DPad.Down == ButtonState.Released);
             menuDownPressed |=
                 (oldGamePadState4.DPad.Down == ButtonState.Pressed)
-                && (worldGamePadState4.DPad.Down == ButtonState.Released);
+                && (currentGamePadState4.DPad.Down == ButtonState.Released);
 
             menuUpPressed |=
                 (oldGamePadState1.DPad.Up == ButtonState.Pressed)
-                && (worldGamePadState1.DPad.Up == ButtonState.Released);
+                && (currentGamePadState1.DPad.Up == ButtonState.Released);
             menuUpPressed |=
                 (oldGamePadState2.DPad.Up == ButtonState.Pressed)
-                && (worldGamePadState2.DPad.Up == ButtonState.Released);
+                && (currentGamePadState2.DPad.Up == ButtonState.Released);
             menuUpPressed |=
                 (oldGamePadState3.DPad.Up == ButtonState.Pressed)
-                && (worldGamePadState3.DPad.Up == ButtonState.Released);
+                && (currentGamePadState3.DPad.Up == ButtonState.Released);
             menuUpPressed |=
                 (oldGamePadState4.DPad.Up == ButtonState.Pressed)
-                && (worldGamePadState4.DPad.Up == ButtonState.Released);
+                && (currentGamePadState4.DPad.Up == ButtonState.Released);
 
             // The stick acts when it crosses -0.5 or +0.5 between frames. A reading of exactly
             // ±0.5 in either frame does not count, and holding the stick does not repeat.
             menuDownPressed |=
                 (oldGamePadState1.ThumbSticks.Left.Y > -.5f)
-                && (worldGamePadState1.ThumbSticks.Left.Y < -.5f);
+                && (currentGamePadState1.ThumbSticks.Left.Y < -.5f);
             menuDownPressed |=
                (oldGamePadState2.ThumbSticks.Left.Y > -.5f)
-                && (worldGamePadState2.ThumbSticks.Left.Y < -.5f);
+                && (currentGamePadState2.ThumbSticks.Left.Y < -.5f);
             menuDownPressed |=
                (oldGamePadState3.ThumbSticks.Left.Y > -.5f)
-                && (worldGamePadState3.ThumbSticks.Left.Y < -.5f);
+                && (currentGamePadState3.ThumbSticks.Left.Y < -.5f);
             menuDownPressed |=
                (oldGamePadState4.ThumbSticks.Left.Y > -.5f)
-                && (worldGamePadState4.ThumbSticks.Left.Y < -.5f);
+                && (currentGamePadState4.ThumbSticks.Left.Y < -.5f);
             menuUpPressed |=
                (oldGamePadState1.ThumbSticks.Left.Y < .5f)
-                && (worldGamePadState1.ThumbSticks.Left.Y > .5f);
+                && (currentGamePadState1.ThumbSticks.Left.Y > .5f);
             menuUpPressed |=
                (oldGamePadState2.ThumbSticks.Left.Y < .5f)
-                && (worldGamePadState2.ThumbSticks.Left.Y > .5f);
+                && (currentGamePadState2.ThumbSticks.Left.Y > .5f);
             menuUpPressed |=
                (oldGamePadState3.ThumbSticks.Left.Y < .5f)
-                && (worldGamePadState3.ThumbSticks.Left.Y > .5f);
+                && (currentGamePadState3.ThumbSticks.Left.Y > .5f);
             menuUpPressed |=
                (oldGamePadState4.ThumbSticks.Left.Y < .5f)
-                && (worldGamePadState4.ThumbSticks.Left.Y > .5f);
+                && (currentGamePadState4.ThumbSticks.Left.Y > .5f);
 
 
             // Game1 must be registered as a game service for the move sound below.
@@ -290,10 +290,10 @@ namespace SolnoVo.Core
             // Saved only after both presses are handled, so the next frame compares against this
             // one.
             oldKeyboardState = keyboardState;
-            oldGamePadState1 = worldGamePadState1;
-            oldGamePadState2 = worldGamePadState2;
-            oldGamePadState3 = worldGamePadState3;
-            oldGamePadState4 = worldGamePadState4;
+            oldGamePadState1 = currentGamePadState1;
+            oldGamePadState2 = currentGamePadState2;
+            oldGamePadState3 = currentGamePadState3;
+            oldGamePadState4 = currentGamePadState4;
 
             base.Update(gameTime);
         }
@@ -362,7 +362,7 @@ namespace SolnoVo.Core
 
 
             // we need to start printing at the top, so move up!
-            Vector2 screenAfterText = new Vector2(position.X, position.Y - (this.TextToDraw.Length - 1) * regularHeight / 2);
+            Vector2 textPosition = new Vector2(position.X, position.Y - (this.TextToDraw.Length - 1) * regularHeight / 2);
 
             for (i = 0; i < TextToDraw.Length; i++)
             {
@@ -381,11 +381,11 @@ namespace SolnoVo.Core
                     maxDimensions = tempFont.MeasureString(TextToDraw[i]);
 
                 // Black copy one pixel down-right, drawn first as a drop shadow.
-                spriteBatch.DrawString(tempFont, menuEntry, screenAfterText + new Vector2(1, 1), new Color(Color.Black.R, Color.Black.G, Color.Black.B, (byte)(messageAlpha * 1.7)), 0, new Vector2(maxDimensions.X / 2, maxDimensions.Y / 2), this.spriteScale, SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(tempFont, menuEntry, screenAfterText, new Color(color.R, color.G, color.B, (byte)(messageAlpha * 1.7)), 0, new Vector2(maxDimensions.X / 2, maxDimensions.Y / 2), this.spriteScale, SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(tempFont, menuEntry, textPosition + new Vector2(1, 1), new Color(Color.Black.R, Color.Black.G, Color.Black.B, (byte)(messageAlpha * 1.7)), 0, new Vector2(maxDimensions.X / 2, maxDimensions.Y / 2), this.spriteScale, SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(tempFont, menuEntry, textPosition, new Color(color.R, color.G, color.B, (byte)(messageAlpha * 1.7)), 0, new Vector2(maxDimensions.X / 2, maxDimensions.Y / 2), this.spriteScale, SpriteEffects.None, 1.0f);
               
                 // Move down for the next entry.
-                screenAfterText.Y += regularHeight;
+                textPosition.Y += regularHeight;
             }
         }
 
