@@ -48,9 +48,9 @@ namespace SolnoVo
             minLifetime = .5f;
             maxLifetime = 1.5f;
 
-            minScale = 0.0f + .4f;
+            minScale = .4f;
             // Scale runs from 0.4 to 0.8.
-            maxScale = 0.0f + .4f *2 ;
+            maxScale = .4f *2 ;
 
             minNumParticles = 3;
             maxNumParticles = 6;

@@ -98,7 +98,7 @@ namespace SolnoVo
             if (playerOwner == PlayerIndex.Two)
                 return Color.Blue;
             if (playerOwner == PlayerIndex.Three)
-                return new Color((byte)0, (byte)255, (byte)0);
+                return new Color(0, 255, 0);
             if (playerOwner == PlayerIndex.Four)
                 return Color.Yellow;
 

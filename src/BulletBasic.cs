@@ -125,7 +125,7 @@ namespace SolnoVo
             else
             {
                 // Plain shots share frame 0 and are told apart only by this tint, at alpha 200.
-                spriteColor = new Color(playerColor(), (byte)200);
+                spriteColor = new Color(playerColor(), 200);
 
                 spriteScale = 1.0f;
                 activeFrame = 0;

@@ -84,24 +84,24 @@ namespace SolnoVo
             spriteBatch.Draw(textureFrontTexture, new Vector2((game.Width / 2), (game.Height / 2)), null, Color.White, 0f,
                 new Vector2((textureFrontTexture.Width / 2), (textureFrontTexture.Height / 2)), new Vector2(3, 3), SpriteEffects.None, 1.0f);
 
-            drawText(new Vector2((int)(game.Width / 2), 100 + scrollPosition), "Unlock the full game and get:", 1.0F);
+            drawText(new Vector2(game.Width / 2, 100 + scrollPosition), "Unlock the full game and get:", 1.0F);
             // Lines sit 530 pixels left of centre and 40 pixels apart, drawn from their top-left
             // so the list stays left-aligned.
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 130 + scrollPosition), "-40 Rounds of intense strategy/action", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 170 + scrollPosition), "-4 skill levels to conquer", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 210 + scrollPosition), "-Survival mode - The lizards are even more aggressive,", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 130 + scrollPosition), "-40 Rounds of intense strategy/action", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 170 + scrollPosition), "-4 skill levels to conquer", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 210 + scrollPosition), "-Survival mode - The lizards are even more aggressive,", 0.75F);
             // Leading spaces indent continuation lines under the survival-mode bullet text.
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 250 + scrollPosition), "                    they now attack you rather than your home,", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 290 + scrollPosition), "                    adapt new strategies or face certain death", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 330 + scrollPosition), "-3 upgradeable turrets to build including the powerful laser turret!", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 370 + scrollPosition), "-Upgrade barriers to forcefields that only you can pass through", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 410 + scrollPosition), "-Berserkers! They'll rip through your defenses if you don't take them out", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 450 + scrollPosition), "-8 power-ups including the unstoppable laser powerup!", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 490 + scrollPosition), "-Unique rounds that challenge you in fun new ways!", 0.75F);
-            drawTextNonCenter(new Vector2((int)(game.Width / 2 - 530), 530 + scrollPosition), "-And more! Unlock it today! Only 80 Microsoft points (About $1 U.S.)", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 250 + scrollPosition), "                    they now attack you rather than your home,", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 290 + scrollPosition), "                    adapt new strategies or face certain death", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 330 + scrollPosition), "-3 upgradeable turrets to build including the powerful laser turret!", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 370 + scrollPosition), "-Upgrade barriers to forcefields that only you can pass through", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 410 + scrollPosition), "-Berserkers! They'll rip through your defenses if you don't take them out", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 450 + scrollPosition), "-8 power-ups including the unstoppable laser powerup!", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 490 + scrollPosition), "-Unique rounds that challenge you in fun new ways!", 0.75F);
+            drawTextNonCenter(new Vector2(game.Width / 2 - 530, 530 + scrollPosition), "-And more! Unlock it today! Only 80 Microsoft points (About $1 U.S.)", 0.75F);
             
 
-            drawText(new Vector2((int)(game.Width / 2), 600 + scrollPosition), "Press A to purchase      Press B to Exit", 1.0F);
+            drawText(new Vector2(game.Width / 2, 600 + scrollPosition), "Press A to purchase      Press B to Exit", 1.0F);
 
             base.Draw(gameTime);
         }

@@ -51,7 +51,7 @@ namespace SolnoVo
             {
                 //overlay ontop of action scene
                 game.actionScene.Draw(gameTime);
-                spriteBatch.Draw(textureFrontTexture, new Vector2(game.Width / 2, game.Height / 2), null, new Color(Color.White, (byte)150), 0, new Vector2(textureFrontTexture.Width / 2, textureFrontTexture.Height / 2), 1.0f, SpriteEffects.None, 1f);
+                spriteBatch.Draw(textureFrontTexture, new Vector2(game.Width / 2, game.Height / 2), null, new Color(Color.White, 150), 0, new Vector2(textureFrontTexture.Width / 2, textureFrontTexture.Height / 2), 1.0f, SpriteEffects.None, 1f);
             }
             base.Draw(gameTime);
         }

@@ -526,14 +526,14 @@ namespace SolnoVo
             Player curPlayer = playerManager.GetPlayer(PlayerIndex.One);
             if (curPlayer.exists)
             {
-                dist = (float)(Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y));
+                dist = Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y);
                 minDist = dist;
             }
 
             curPlayer = playerManager.GetPlayer(PlayerIndex.Two);
             if (curPlayer.exists)
             {
-                dist = (float)(Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y));
+                dist = Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y);
 
                 if (dist < minDist)
                 {
@@ -545,7 +545,7 @@ namespace SolnoVo
             curPlayer = playerManager.GetPlayer(PlayerIndex.Three);
             if (curPlayer.exists)
             {
-                dist = (float)(Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y));
+                dist = Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y);
 
                 if (dist < minDist)
                 {
@@ -557,7 +557,7 @@ namespace SolnoVo
             curPlayer = playerManager.GetPlayer(PlayerIndex.Four);
             if (curPlayer.exists)
             {
-                dist = (float)(Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y));
+                dist = Math.Abs(position.X - curPlayer.position.X) + Math.Abs(position.Y - curPlayer.position.Y);
 
                 if (dist < minDist)
                 {
@@ -599,7 +599,7 @@ namespace SolnoVo
 
         private void setInitialSpeed()
         {
-            speed = (float)Helper.RandomBetween(1.5f, 4f);
+            speed = Helper.RandomBetween(1.5f, 4f);
             initialSpeed = speed;
         }
 
@@ -1079,7 +1079,7 @@ namespace SolnoVo
             Vector2 healthbarPosition = new Vector2(position.X, position.Y - 50);
 
             // For example, life 150 with startingLife 200 gives 75.
-            float percent = ((float)life / (float)startingLife) * 100;
+            float percent = (life / startingLife) * 100;
 
             healthbarManager.updateHealthbar(healthbarIndex, healthbarPosition, (int)percent, .8f);
             healthbarManager.getHealthbar(healthbarIndex).isVisible = true;

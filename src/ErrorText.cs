@@ -90,12 +90,12 @@ namespace SolnoVo
             messageAlpha = 150;
 
             if (life < 100)
-                messageAlpha = (byte)((float)life / 100.0f * 150.0f);
+                messageAlpha = (byte)(life / 100.0f * 150.0f);
 
             // The fade-in overrides the fade-out, e.g. startFade 15 gives alpha 75 whatever life
             // is.
             if (startFade > 0)
-                messageAlpha = (byte)((float)startFade / 30.0f * 150.0f);
+                messageAlpha = (byte)(startFade / 30.0f * 150.0f);
 
             drawBackground();
 
@@ -143,7 +143,7 @@ namespace SolnoVo
                 // opaque than the background; a black copy offset by one pixel gives a drop
                 // shadow.
                 spriteBatch.DrawString(font, TextToDraw[i], new Vector2(startPos.X + 1, startPos.Y + 1), new Color(Color.Black.R, Color.Black.G, Color.Black.B, (byte)(messageAlpha * 1.7)), 0, new Vector2(size.X / 2, size.Y / 2), spriteScale, SpriteEffects.None, 1);
-                spriteBatch.DrawString(font, TextToDraw[i], new Vector2(startPos.X, startPos.Y), new Color(fontColor.R, fontColor.G, fontColor.B, (byte)((float)messageAlpha * 1.7)), 0, new Vector2(size.X / 2, size.Y / 2), spriteScale, SpriteEffects.None, 1);
+                spriteBatch.DrawString(font, TextToDraw[i], new Vector2(startPos.X, startPos.Y), new Color(fontColor.R, fontColor.G, fontColor.B, (byte)(messageAlpha * 1.7)), 0, new Vector2(size.X / 2, size.Y / 2), spriteScale, SpriteEffects.None, 1);
                 startPos = new Vector2(startPos.X, startPos.Y + gap);
             }
         }

@@ -32,7 +32,7 @@ namespace SolnoVo
 
         protected override void InitializeConstants()
         {
-            color = new Color((byte)255, (byte)150, (byte)50);
+            color = new Color(255, 150, 50);
 
             minInitialSpeed = 40;
             maxInitialSpeed = 100;

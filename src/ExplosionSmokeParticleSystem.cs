@@ -33,7 +33,7 @@ namespace SolnoVo
             // 0.85 differs from the trail smoke's 0.84, so the two kinds of smoke sort onto
             // separate layers.
             spriteDepth = .85f;
-            color = new Color((byte)150, (byte)150, (byte)150);
+            color = new Color(150, 150, 150);
             minInitialSpeed = 2.5f;
             maxInitialSpeed = 5f;
             minAcceleration = -5f;

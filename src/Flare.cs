@@ -130,7 +130,7 @@ namespace SolnoVo
 
             // Light ramps down over the last 24 updates before 300, e.g. life 320 gives
             // (320-300)*10 = 200 and life 301 gives 10.
-            if (life < (225 + 100) && life > 300)
+            if (life < 325 && life > 300)
             {
                 maxBrightness = (life - 300) * 10;
             }

@@ -37,7 +37,7 @@ namespace SolnoVo
         {
             // Drawn just behind the blood at .88.
             spriteDepth = .86f;//higher number, more infront of
-            color = new Color((byte)150, (byte)150, (byte)150);
+            color = new Color(150, 150, 150);
 
             minInitialSpeed = 5;
             maxInitialSpeed = 10;
@@ -49,8 +49,8 @@ namespace SolnoVo
             minLifetime = 0.75f;
             maxLifetime = 1.5f;
 
-            minScale = 0.0f + .2f;
-            maxScale = 0.0f + .4f;
+            minScale = .2f;
+            maxScale = .4f;
 
             minNumParticles = 1;
             maxNumParticles = 1;

@@ -1369,7 +1369,7 @@ namespace SolnoVo
             // The panel is cut from text-bg starting at (50, 50). If the text is larger than the
             // texture, the source rectangle runs past the texture's edge.
             Rectangle backgroundLocation = new Rectangle(50, 50, (int)size.X + 50, ((int)size.Y * TextToDraw.Length) + 50);
-            spriteBatch.Draw(text_bgTexture, position, backgroundLocation, new Color(Color.White, (byte)200), 0, new Vector2(backgroundLocation.Width / 2, backgroundLocation.Height / 2), .5f, SpriteEffects.None, 1);
+            spriteBatch.Draw(text_bgTexture, position, backgroundLocation, new Color(Color.White, 200), 0, new Vector2(backgroundLocation.Width / 2, backgroundLocation.Height / 2), .5f, SpriteEffects.None, 1);
         }
 
         private void drawText(string[] TextToDraw, Vector2 position, bool centerText)

@@ -82,7 +82,7 @@ namespace SolnoVo
                 spriteBatch.Draw(menu_bgTexture,
                     new Vector2(game.Width / 2, game.Height / 2),
                     new Rectangle(0, 0, 370, 250),
-                    new Color(Color.White, (byte)200),
+                    new Color(Color.White, 200),
                     0f,
                     new Vector2(370 / 2, 250 / 2),
                     1f,

@@ -122,12 +122,12 @@ namespace SolnoVo
             Rectangle lifeFrame = new Rectangle(0, 60, life, 5);
             // Origin is the full frame's centre rather than the fill's, so the fill stays aligned
             // with the background frame's left edge instead of recentring as it shrinks.
-            Vector2 sourceCenter = new Vector2(((float)currentFrame.Width) / 2.0f, ((float)currentFrame.Height) / 2.0f);
+            Vector2 sourceCenter = new Vector2(currentFrame.Width / 2.0f, currentFrame.Height / 2.0f);
 
             // Background frame first so the fill is drawn over it.
             base.Draw(gameTime);
 
-            spriteBatch.Draw(texture, position, lifeFrame, spriteColor, ((float)spriteRotation), sourceCenter, spriteScale, SpriteEffects.None, 0.0f);
+            spriteBatch.Draw(texture, position, lifeFrame, spriteColor, spriteRotation, sourceCenter, spriteScale, SpriteEffects.None, 0.0f);
         }
 
         

@@ -33,7 +33,7 @@ namespace SolnoVo
         protected override void InitializeConstants()
         {
             // A white with alpha 100 plus additive blending gives faint overlapping particles.
-            color = new Color(Color.White, (byte)100);
+            color = new Color(Color.White, 100);
 
             minInitialSpeed = 200;
             maxInitialSpeed = 300;

@@ -70,7 +70,7 @@ namespace SolnoVo
             disableCount = 0;
 
             // Owner colour at alpha 200. Any owner outside One to Four gets purple.
-            spriteColor = new Color(playerColor(), (byte)200);
+            spriteColor = new Color(playerColor(), 200);
 
             spriteScale = 1.0f;
             activeFrame = 0;
@@ -92,7 +92,7 @@ namespace SolnoVo
             isDisabled = false;
             disableCount = 0;
 
-            spriteColor = new Color(playerColor(), (byte)200);
+            spriteColor = new Color(playerColor(), 200);
 
             spriteScale = 1.0f;
             activeFrame = 0;
@@ -161,8 +161,8 @@ namespace SolnoVo
         {
         	// Tip of the beam: the point half the frame height (150 px) from position, turned by
         	// the sprite's rotation.
-        	Vector2 laserEndPoint = Helper.RotatePoints(this.position, this.spriteRotation, new Vector2((float)(this.position.X), (float)(this.position.Y + (this.currentFrame.Height / 2))));
-        	Vector2 enemyCenter = new Vector2((float)(rect.X + (rect.Width / 2)), (float)(rect.Y + (rect.Height / 2)));
+        	Vector2 laserEndPoint = Helper.RotatePoints(this.position, this.spriteRotation, new Vector2(this.position.X, this.position.Y + (this.currentFrame.Height / 2)));
+        	Vector2 enemyCenter = new Vector2(rect.X + (rect.Width / 2), rect.Y + (rect.Height / 2));
 
 			//Basic, but has redundant code. Can't think of a better way
 			if(Math.Abs(enemyCenter.X - laserEndPoint.X) < 280 && Math.Abs(enemyCenter.Y - laserEndPoint.Y) < 280)

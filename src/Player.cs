@@ -196,8 +196,8 @@ namespace SolnoVo
             {
                 for (int j = 0; j < 5; j++)
                 {
-                    theFrame.X = (int)((float)j * xEachFrame);
-                    theFrame.Y = (int)((float)i * yEachFrame);
+                    theFrame.X = (int)(j * xEachFrame);
+                    theFrame.Y = (int)(i * yEachFrame);
 
                     walkFrames.Add(theFrame);
                 }
@@ -797,12 +797,12 @@ namespace SolnoVo
             if (currentState.IsConnected)
             {
                 float leftNormalY, leftNormalX, rightNormalY, rightNormalX;
-                rightNormalX = (float)(currentState.ThumbSticks.Right.X * 1f);
+                rightNormalX = currentState.ThumbSticks.Right.X;
                 // Stick Y is positive upward and screen Y is positive downward, so Y is negated
                 // for movement.
-                rightNormalY = (float)(currentState.ThumbSticks.Right.Y * (-1f));
-                leftNormalX = (float)(currentState.ThumbSticks.Left.X * 1f);
-                leftNormalY = (float)(currentState.ThumbSticks.Left.Y * (-1f));
+                rightNormalY = currentState.ThumbSticks.Right.Y * (-1f);
+                leftNormalX = currentState.ThumbSticks.Left.X;
+                leftNormalY = currentState.ThumbSticks.Left.Y * (-1f);
 
                 if (!buildMode)
                 {
@@ -853,8 +853,7 @@ namespace SolnoVo
                     {
                         if (rightNormalX != 0f || rightNormalY != 0f)
                         {
-                            float rot = Helper.RotateToFaceVelocity(new Vector2(currentState.ThumbSticks.Right.X, (-1f) * currentState.ThumbSticks.Right.Y));
-                            spriteRotation = rot;
+                            spriteRotation = Helper.RotateToFaceVelocity(new Vector2(currentState.ThumbSticks.Right.X, (-1f) * currentState.ThumbSticks.Right.Y));
                         }
 
                         //Check for Fire
@@ -1590,8 +1589,8 @@ namespace SolnoVo
 
             // This snaps to the centre of a 40-pixel tile. For example buildPosition.X = 95 gives
             // (int)(95/40) = 2, then 2 × 40 + 20 = 100.
-            tileBasedBuildPosition.X = (int)(((int)(buildPosition.X / 40)) * 40 + 20);
-            tileBasedBuildPosition.Y = (int)(((int)(buildPosition.Y / 40)) * 40 + 20);
+            tileBasedBuildPosition.X = (int)(buildPosition.X / 40) * 40 + 20;
+            tileBasedBuildPosition.Y = (int)(buildPosition.Y / 40) * 40 + 20;
 
             if (ableToBuild())
             {
@@ -3378,7 +3377,7 @@ namespace SolnoVo
                 (int)dimensions.Y * TextToDraw.Length + 3);
 
             spriteBatch.Draw(texture, position, textBackgroundFrame,
-           new Color(Color.White, (byte)150), 0f,
+           new Color(Color.White, 150), 0f,
                    new Vector2(textBackgroundFrame.Width / 2, textBackgroundFrame.Height / 2),
            0.5f, SpriteEffects.None, 1f);
         }
@@ -3463,7 +3462,7 @@ namespace SolnoVo
                     //muzzle flash at actual rotation
                     Vector2 origin = new Vector2(muzzleFlashFrame.Width / 2, 175);
                     spriteBatch.Draw(texture, getCenterPoint(), muzzleFlashFrame,
-                        new Color(playerColor, (byte)200), spriteRotation, origin,
+                        new Color(playerColor, 200), spriteRotation, origin,
                         0.5f, SpriteEffects.None, 0f);
 
                     shotFired--;
@@ -3484,7 +3483,7 @@ namespace SolnoVo
 
             if (!buildMode)
             {
-                Vector2 origin = new Vector2((float)currentWalkFrame.Width / 2f, (float)currentWalkFrame.Height / 2f);
+                Vector2 origin = new Vector2(currentWalkFrame.Width / 2f, currentWalkFrame.Height / 2f);
 
                 spriteBatch.Draw(marineTexture, getCenterPoint(), currentWalkFrame,
                     Color.White, walkRotation, origin,
@@ -3503,10 +3502,10 @@ namespace SolnoVo
 
             if (!buildMode)
             {
-                Vector2 origin = new Vector2((float)currentWalkFrame.Width / 2f, (float)currentWalkFrame.Height / 2f);
+                Vector2 origin = new Vector2(currentWalkFrame.Width / 2f, currentWalkFrame.Height / 2f);
                 Vector2 pos = new Vector2(position.X + 5f, position.Y - 5f);
                 spriteBatch.Draw(marineTexture, pos, currentWalkFrame,
-                    new Color(Color.Black, (byte)80), walkRotation, origin,
+                    new Color(Color.Black, 80), walkRotation, origin,
                     spriteScale, SpriteEffects.None, 0f);
             }
 
@@ -3528,7 +3527,7 @@ namespace SolnoVo
             }
             else
             {
-                Vector2 origin = new Vector2((float)currentWalkFrame.Width / 2f, (float)currentWalkFrame.Height / 2f);
+                Vector2 origin = new Vector2(currentWalkFrame.Width / 2f, currentWalkFrame.Height / 2f);
 
                 Color playerColor = Color.Red;
 
@@ -3555,7 +3554,7 @@ namespace SolnoVo
                 Rectangle testFrame = new Rectangle(480, 0, 40, 450);
                 origin = new Vector2(testFrame.Width / 2, testFrame.Height / 2);
                 spriteBatch.Draw(texture, getCenterPoint(), testFrame,
-                    new Color(playerColor, (byte)200), spriteRotation, origin,
+                    new Color(playerColor, 200), spriteRotation, origin,
                     0.75f, SpriteEffects.None, 0f);
             }
 
@@ -3597,11 +3596,11 @@ namespace SolnoVo
                 string[] TextToDraw = new string[1];
 
                 SpriteBatch spriteBatch = (SpriteBatch)Game.Services.GetService(typeof(SpriteBatch));
-                spriteBatch.Draw(texture, tileBasedBuildPosition, buildFrame, new Color(buildTileColor, (byte)150), 0f,
+                spriteBatch.Draw(texture, tileBasedBuildPosition, buildFrame, new Color(buildTileColor, 150), 0f,
                     new Vector2(20, 20),
                     1f, SpriteEffects.None, 1f);
 
-                spriteBatch.Draw(texture, tileBasedBuildPosition, buildOuterFrame, new Color(Color.White, (byte)150), 0f,
+                spriteBatch.Draw(texture, tileBasedBuildPosition, buildOuterFrame, new Color(Color.White, 150), 0f,
                     new Vector2(20, 20),
                     1f, SpriteEffects.None, 1f);
 
@@ -3631,7 +3630,7 @@ namespace SolnoVo
                 // shows build prices. A blocked tile shows only the cursor.
                 if (ableToUpgrade())
                 {
-                    spriteBatch.Draw(texture, drawPosition, new Rectangle(400, 700, 178, 180), new Color(Color.White, (byte)200), 0f,
+                    spriteBatch.Draw(texture, drawPosition, new Rectangle(400, 700, 178, 180), new Color(Color.White, 200), 0f,
                     new Vector2(178 / 2, 180 / 2),
                     1f, SpriteEffects.None, 1f);
 
@@ -3667,7 +3666,7 @@ namespace SolnoVo
                     // This round test must match the one in spawnLaserTower.
                     if (rm.roundNum >= 10) //if past wave 10
                     {
-                        spriteBatch.Draw(texture, new Vector2(drawPosition.X + 00f, drawPosition.Y - 65f), laserTooltipFrame, new Color(Color.White, (byte)200), 0f,
+                        spriteBatch.Draw(texture, new Vector2(drawPosition.X + 00f, drawPosition.Y - 65f), laserTooltipFrame, new Color(Color.White, 200), 0f,
                                 new Vector2(25, 15),
                                 1f, SpriteEffects.None, 0f);
 
@@ -3675,7 +3674,7 @@ namespace SolnoVo
                         drawBackground(TextToDraw, new Vector2(drawPosition.X + 00f, drawPosition.Y - 90f));
                         drawText(TextToDraw, new Vector2(drawPosition.X + 00f, drawPosition.Y - 90f), true, Color.White);
                     }
-                    spriteBatch.Draw(texture, drawPosition, new Rectangle(0, 700, 178, 180), new Color(Color.White, (byte)200), 0f,
+                    spriteBatch.Draw(texture, drawPosition, new Rectangle(0, 700, 178, 180), new Color(Color.White, 200), 0f,
                         new Vector2(178 / 2, 180 / 2),
                         1f, SpriteEffects.None, 1f);
                 }
@@ -3706,24 +3705,24 @@ namespace SolnoVo
                 // Red and blue trade places every 127.5 frames, and green swings over a 255-frame
                 // half-cycle. Values are taken from the frames left on the shield timer, so the
                 // colour cycles as it runs down.
-                if (shieldCooldown % ((float)(255f * 2f) / rainbowScale) >= 255f / rainbowScale)
+                if (shieldCooldown % ((255f * 2f) / rainbowScale) >= 255f / rainbowScale)
                 {
-                    tempColor.B = (byte)((float)(255f - rainbowScale * ((float)shieldCooldown % (255f / rainbowScale))));
-                    tempColor.R = (byte)(rainbowScale * ((float)shieldCooldown % (255f / rainbowScale)));
+                    tempColor.B = (byte)(255f - rainbowScale * (shieldCooldown % (255f / rainbowScale)));
+                    tempColor.R = (byte)(rainbowScale * (shieldCooldown % (255f / rainbowScale)));
                 }
                 else
                 {
-                    tempColor.R = (byte)(255f - rainbowScale * ((float)shieldCooldown % (255f / rainbowScale)));
-                    tempColor.B = (byte)(rainbowScale * ((float)shieldCooldown % (255f / rainbowScale)));
+                    tempColor.R = (byte)(255f - rainbowScale * (shieldCooldown % (255f / rainbowScale)));
+                    tempColor.B = (byte)(rainbowScale * (shieldCooldown % (255f / rainbowScale)));
                 }
 
-                if (shieldCooldown % ((float)(255f * 4f) / rainbowScale) >= (float)(255f * 2f) / rainbowScale)
+                if (shieldCooldown % ((255f * 4f) / rainbowScale) >= (255f * 2f) / rainbowScale)
                 {
-                    tempColor.G = (byte)((float)(shieldCooldown % ((float)(255f * 2f) / rainbowScale)));
+                    tempColor.G = (byte)(shieldCooldown % ((255f * 2f) / rainbowScale));
                 }
                 else
                 {
-                    tempColor.G = (byte)((float)(255f - shieldCooldown % ((float)(255f * 2f) / rainbowScale)));
+                    tempColor.G = (byte)(255f - shieldCooldown % ((255f * 2f) / rainbowScale));
                 }
 
                 spriteBatch.Draw(texture, position, shieldFrame, tempColor, 0f,

@@ -157,44 +157,44 @@ namespace SolnoVo
         // Draw calls, not ten updates.
         if (sparkleLife == 10)
         {
-          sparkleColor = new Color(sparkleColor, (byte)100);
+          sparkleColor = new Color(sparkleColor, 100);
         }
         if (sparkleLife == 9)
         {
-          sparkleColor = new Color(sparkleColor, (byte)125);
+          sparkleColor = new Color(sparkleColor, 125);
         }
         if (sparkleLife == 8)
         {
-          sparkleColor = new Color(sparkleColor, (byte)150);
+          sparkleColor = new Color(sparkleColor, 150);
         }
         if (sparkleLife == 7)
         {
-          sparkleColor = new Color(sparkleColor, (byte)180);
+          sparkleColor = new Color(sparkleColor, 180);
         }
         if (sparkleLife == 6)
         {
-          sparkleColor = new Color(sparkleColor, (byte)220);
+          sparkleColor = new Color(sparkleColor, 220);
         }
 
         if (sparkleLife == 5)
         {
-          sparkleColor = new Color(sparkleColor, (byte)255);
+          sparkleColor = new Color(sparkleColor, 255);
         }
         if (sparkleLife == 4)
         {
-          sparkleColor = new Color(sparkleColor, (byte)200);
+          sparkleColor = new Color(sparkleColor, 200);
         }
         if (sparkleLife == 3)
         {
-          sparkleColor = new Color(sparkleColor, (byte)175);
+          sparkleColor = new Color(sparkleColor, 175);
         }
         if (sparkleLife == 2)
         {
-          sparkleColor = new Color(sparkleColor, (byte)150);
+          sparkleColor = new Color(sparkleColor, 150);
         }
         if (sparkleLife == 1)
         {
-          sparkleColor = new Color(sparkleColor, (byte)100);
+          sparkleColor = new Color(sparkleColor, 100);
         }
         SpriteBatch spriteBatch = (SpriteBatch)base.Game.Services.GetService(typeof(SpriteBatch));
         // Origin 50,50 is the centre of the 100x100 cell, so rotation and scale pivot on

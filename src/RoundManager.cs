@@ -55,7 +55,7 @@ namespace SolnoVo
         int numEnemyOne = 0;
         int startEnemyOne = 0;
         bool isBombRound = false;
-        string RoundString = string.Format("Round");
+        string RoundString = "Round";
 
         protected int elapsedTime;
         protected int timeTillSpawn;
@@ -271,7 +271,7 @@ namespace SolnoVo
                 elapsedTime -= timeTillSpawn;
                 int averageSpawnRate = determineAverageSpawnRate();
                 timeTillSpawn =
-                    (int)Helper.RandomBetween(averageSpawnRate / 2, (float)averageSpawnRate);
+                    (int)Helper.RandomBetween(averageSpawnRate / 2, averageSpawnRate);
                 // don't want to have extremely long times since everythng has a random factor
                 if (timeTillSpawn < 5)
                 {
@@ -297,7 +297,7 @@ namespace SolnoVo
                 elapsedTimeBoss -= timeTillSpawnBoss;
                 int averageSpawnRate = determineAverageSpawnRateBoss();
                 timeTillSpawnBoss =
-                    (int)Helper.RandomBetween(averageSpawnRate / 2, (float)averageSpawnRate);
+                    (int)Helper.RandomBetween(averageSpawnRate / 2, averageSpawnRate);
                 // don't want to have extremely long times since everythng has a random factor
                 if (timeTillSpawnBoss < 5)
                 {
@@ -998,7 +998,7 @@ namespace SolnoVo
                 DrawSkipWait();
 
                 // round #
-                var color = new Color(Color.White, (byte)200);
+                var color = new Color(Color.White, 200);
                 // Fades out over the last 100 ticks. Alpha is startCooldown * 2, so it falls from
                 // 200 to 0.
                 if (startCooldown <= 100)
@@ -1068,7 +1068,7 @@ namespace SolnoVo
                         texture,
                         new Vector2(game.Width / 2 - 35, 150),
                         RightBumperFrame,
-                        new Color(Color.White, (byte)255),
+                        new Color(Color.White, 255),
                         0f,
                         new Vector2(RightBumperFrame.Width / 2, RightBumperFrame.Height / 2),
                         1f,
@@ -1164,7 +1164,7 @@ namespace SolnoVo
 
                         spriteBatch.Draw(texture, new Vector2(250, 550),
                             XButton,
-                            new Color(Color.White, (byte)200), 0f,
+                            new Color(Color.White, 200), 0f,
                             new Vector2(XButton.Width / 2, XButton.Height / 2),
                             1f, SpriteEffects.None, 1.0f);
                     }
@@ -1178,7 +1178,7 @@ namespace SolnoVo
 
                         spriteBatch.Draw(texture, new Vector2(250, 550),
                             YButton,
-                            new Color(Color.White, (byte)200), 0f,
+                            new Color(Color.White, 200), 0f,
                             new Vector2(YButton.Width / 2, YButton.Height / 2),
                             1f, SpriteEffects.None, 1.0f);
                     }
@@ -1251,7 +1251,7 @@ namespace SolnoVo
                                                 100);
                     spriteBatch.Draw(texture, new Vector2(250, 550),
                         Button,
-                        new Color(Color.White, (byte)200), 0f,
+                        new Color(Color.White, 200), 0f,
                         new Vector2(Button.Width / 2, 60),
                         1f, SpriteEffects.None, 1.0f);
                 }
@@ -1265,7 +1265,7 @@ namespace SolnoVo
                                                 100);
                     spriteBatch.Draw(texture, new Vector2(250, 550),
                         Button,
-                        new Color(Color.White, (byte)200), 0f,
+                        new Color(Color.White, 200), 0f,
                         new Vector2(Button.Width / 2, 60),
                         1f, SpriteEffects.None, 1.0f);
                 }

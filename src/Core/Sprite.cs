@@ -76,7 +76,7 @@ namespace SolnoVo.Core
             }
             SpriteBatch spriteBatch = (SpriteBatch)Game.Services.GetService(typeof(SpriteBatch));
             spriteBatch.Draw(texture, new Vector2(position.X + 5f, position.Y - 5f), currentFrame,
-                new Color(Color.Black, (byte)80), spriteRotation, Origin(), spriteScale, spriteEffect, spriteDepth);
+                new Color(Color.Black, 80), spriteRotation, Origin(), spriteScale, spriteEffect, spriteDepth);
         }
 
         public override void Draw(GameTime gameTime)
