@@ -261,15 +261,15 @@ namespace SolnoVo
 
         public void DrawHUD(GameTime gameTime)
         {
-            // gameType 1 draws neither the bunker nor its warnings.
-            if (game.gameType == 1) return;
+            // Survival draws neither the bunker nor its warnings.
+            if (game.gameType == (int)GameType.Survival) return;
 
             DrawWarningHUD(gameTime);
 
         }
         public override void Draw(GameTime gameTime)
         { 
-            if (game.gameType == 1) return;
+            if (game.gameType == (int)GameType.Survival) return;
 
             DrawShadow();
             base.Draw(gameTime);

@@ -93,7 +93,7 @@ namespace SolnoVo
         public Song[] song = new Song[12];
         public float soundVolume = 1f;
         public float musicVolume = 1f;
-        public int gameType = 1; // Default to Survival Mod
+        public int gameType = (int)GameType.Survival; // Default to Survival Mod
 
         protected int[] fpsHistory = new int[30];
         public bool calculateFPS = false;
@@ -897,7 +897,7 @@ namespace SolnoVo
                     case 0://story
                         {
                             enterActionNext = true;
-                            this.gameType = 0;
+                            this.gameType = (int)GameType.Defense;
                             this.ShowScene(choosePlayersScene);
                             break;
                         }

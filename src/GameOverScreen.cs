@@ -93,13 +93,13 @@ namespace SolnoVo
                 // from it.
                 RoundManager roundManager = (RoundManager)Game.Services.GetService(typeof(RoundManager)); 
                 string gameType = "";
-                // Only types 0 and 1 have names. Any other value leaves the mode blank in the
+                // Only Defense and Survival have names. Any other value leaves the mode blank in the
                 // subtitle.
-                if (game.gameType == 0)
+                if (game.gameType == (int)GameType.Defense)
                 {
                     gameType = "Defense";
                 }
-                if (game.gameType == 1)
+                if (game.gameType == (int)GameType.Survival)
                 {
                     gameType = "Survival";
                 }

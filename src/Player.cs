@@ -382,7 +382,7 @@ namespace SolnoVo
             // A build that is waiting on a multi-frame path check is driven from here, once per
             // frame, with continued set to true. attemptingToBuild records which action to resume:
             // 0 barrier, 1 rocket, 2 ice, 3 laser, 4 barrier upgrade.
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 if (attemptingToBuild == 0)
                 {
@@ -709,7 +709,7 @@ namespace SolnoVo
             healthbarDisplayDuration = 120;
 
             //slow down in challenge mode
-            if (game.gameType == 1 && damage > 0f)
+            if (game.gameType == (int)GameType.Survival && damage > 0f)
             {
                 slowdown = 10;
             }
@@ -911,7 +911,7 @@ namespace SolnoVo
 
             // Cursor movement and build buttons are frozen while a path check is pending, so the
             // tile under test and the queued action stay fixed.
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 return;
             }
@@ -1185,7 +1185,7 @@ namespace SolnoVo
         {
             KeyboardState keyState = Keyboard.GetState();
 
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 return;
             }
@@ -1669,7 +1669,7 @@ namespace SolnoVo
             // The test uses the tile centre.
             Rectangle bunkerSpot = new Rectangle(542, 262, 195, 195);
 
-            if (game.gameType != 1 && bunkerSpot.Contains((int)tileBasedBuildPosition.X, (int)tileBasedBuildPosition.Y))
+            if (game.gameType != (int)GameType.Survival && bunkerSpot.Contains((int)tileBasedBuildPosition.X, (int)tileBasedBuildPosition.Y))
             {
                 return false;
             }
@@ -1685,7 +1685,7 @@ namespace SolnoVo
             BarrierManager barriersToCheck = (BarrierManager)Game.Services.GetService(typeof(BarrierManager));
 
             //not already building
-            if (!continued || (game.gameType == 1 && ((curPlayerPathCheck < 5 || curBarrierPathCheck < barriersToCheck.AllObjects.Count) && !pathfindingInProgress)))
+            if (!continued || (game.gameType == (int)GameType.Survival && ((curPlayerPathCheck < 5 || curBarrierPathCheck < barriersToCheck.AllObjects.Count) && !pathfindingInProgress)))
             {
                 if (!continued)
                 {
@@ -1708,7 +1708,7 @@ namespace SolnoVo
                 bool pathExist;
 
                 //just need to check path to exit for non-challenge mode
-                if (game.gameType == 0)
+                if (game.gameType == (int)GameType.Defense)
                 {
                     pathExist = pathExists(new Vector2(640f, 360f), new Vector2(640f, 20f));
 
@@ -1998,14 +1998,14 @@ namespace SolnoVo
                         // result covers only the current player or forcefield side, so the cursor
                         // moves on and false is returned. The next frame's continued call then
                         // picks up the next target.
-                        if (game.gameType == 1 && curPlayerPathCheck < 5)
+                        if (game.gameType == (int)GameType.Survival && curPlayerPathCheck < 5)
                         {
                             curPlayerPathCheck++;
                             prevCheckedClear = false;
                             return false;
                         }
                         else
-                            if (game.gameType == 1 && curBarrierPathCheck < barriersToCheck.AllObjects.Count)
+                            if (game.gameType == (int)GameType.Survival && curBarrierPathCheck < barriersToCheck.AllObjects.Count)
                             {
                                 // Stage 6 means all four sides of this forcefield are done. The
                                 // cursor moves to the next barrier and restarts at stage 0. Any
@@ -2032,7 +2032,7 @@ namespace SolnoVo
                 {
                     // There is no search to resume. The check counts as complete only once every
                     // player (cursor 5) and every barrier has been covered.
-                    if (game.gameType == 1 && curPlayerPathCheck >= 5 && curBarrierPathCheck >= barriersToCheck.AllObjects.Count)
+                    if (game.gameType == (int)GameType.Survival && curPlayerPathCheck >= 5 && curBarrierPathCheck >= barriersToCheck.AllObjects.Count)
                     {
                         pathToObjectiveCheckComplete = true;
                     }
@@ -2129,7 +2129,7 @@ namespace SolnoVo
             // continues across frames.
             int pathsToRun = 50;
 
-            if (game.gameType == 1)
+            if (game.gameType == (int)GameType.Survival)
             {
                 pathsToRun = 150;
             }
@@ -2621,7 +2621,7 @@ namespace SolnoVo
 
             // Still waiting, either on a running search or on challenge-mode players and
             // forcefields not yet checked. The action is parked for Update to resume next frame.
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 //start wait until path check complete
                 attemptingToBuild = 2;
@@ -2700,7 +2700,7 @@ namespace SolnoVo
 
             bool pathCheckResult = checkPathsToObjective(continued);
 
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 //start wait until path check complete
                 attemptingToBuild = 1;
@@ -2784,7 +2784,7 @@ namespace SolnoVo
 
             bool pathCheckResult = checkPathsToObjective(continued);
 
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 //start wait until path check complete
                 attemptingToBuild = 3;
@@ -2859,7 +2859,7 @@ namespace SolnoVo
 
             bool pathCheckResult = checkPathsToObjective(continued);
 
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 //start wait until path check complete
                 attemptingToBuild = 0;
@@ -2916,12 +2916,12 @@ namespace SolnoVo
 
             BarrierManager bm = (BarrierManager)Game.Services.GetService(typeof(BarrierManager));
 
-            if (game.gameType == 1 && bm.NumExistingForcefields() > 4)
+            if (game.gameType == (int)GameType.Survival && bm.NumExistingForcefields() > 4)
             {
                 displayMaxForcefieldError();
             }
 
-            if (game.gameType == 1)
+            if (game.gameType == (int)GameType.Survival)
             {
                 if (!tileFreeOfForcefields(new Vector2(tileBasedBuildPosition.X + 40f, tileBasedBuildPosition.Y)) ||
                     !tileFreeOfForcefields(new Vector2(tileBasedBuildPosition.X - 40f, tileBasedBuildPosition.Y)) ||
@@ -2955,7 +2955,7 @@ namespace SolnoVo
 
             bool pathCheckResult = checkPathsToObjective(continued);
 
-            if (pathfindingInProgress || (game.gameType == 1 && !pathToObjectiveCheckComplete))
+            if (pathfindingInProgress || (game.gameType == (int)GameType.Survival && !pathToObjectiveCheckComplete))
             {
                 //start wait until path check complete
                 attemptingToBuild = 4;
@@ -3021,22 +3021,22 @@ namespace SolnoVo
             ErrorText et = (ErrorText)Game.Services.GetService(typeof(ErrorText));
             string[] TextToDraw = new string[1];
 
-            if (game.gameType == 0)
+            if (game.gameType == (int)GameType.Defense)
             {
                 TextToDraw[0] = "Can't block path to bunker!";
             }
 
-            if (game.gameType == 1 && curPlayerPathCheck < 5)
+            if (game.gameType == (int)GameType.Survival && curPlayerPathCheck < 5)
             {
                 TextToDraw[0] = "Can't block path to player " + curPlayerPathCheck + "!";
             }
 
-            if (game.gameType == 1 && curPlayerPathCheck >= 5 && attemptingToBuild != 4)
+            if (game.gameType == (int)GameType.Survival && curPlayerPathCheck >= 5 && attemptingToBuild != 4)
             {
                 TextToDraw[0] = "Can't block path to forcefield!";
             }
 
-            if (game.gameType == 1 && curPlayerPathCheck >= 5 && attemptingToBuild == 4)
+            if (game.gameType == (int)GameType.Survival && curPlayerPathCheck >= 5 && attemptingToBuild == 4)
             {
                 TextToDraw[0] = "Cannot upgrade, path to new forcefield would be blocked!";
             }

@@ -105,9 +105,9 @@ namespace SolnoVo
                 }
                 else
                 {
-                    // bombTimePowerup cycles 0, 1, 2. In gameType 1, every third bomb-time spawn,
+                    // bombTimePowerup cycles 0, 1, 2. In Survival, every third bomb-time spawn,
                     // starting with the first, is HealthAid and the rest are Bomb.
-                    if (bombTimePowerup == 0 && game.gameType == 1)
+                    if (bombTimePowerup == 0 && game.gameType == (int)GameType.Survival)
                     {
                         powerupType = (int)PowerupType.HealthAid;
                     }
@@ -230,7 +230,7 @@ namespace SolnoVo
 
         /// <summary>
         /// spawnTimer = 0 makes the first bomb spawn on the next update if the window is open.
-        /// Resetting bombTimePowerup makes that first one HealthAid in gameType 1.
+        /// Resetting bombTimePowerup makes that first one HealthAid in Survival.
         /// </summary>
         public void spawnBombTime(int ticksToSpawnFor)
         {

@@ -418,7 +418,7 @@ namespace SolnoVo
             {
                 case (1):
                      tempText = new string[3];
-                     if (game.gameType == 0)
+                     if (game.gameType == (int)GameType.Defense)
                      {
                          tempText[0] = "Incoming! Protect your family's underground home from the swarm!";
                      }
@@ -476,7 +476,7 @@ namespace SolnoVo
                     tempText[0] = "It's Bomb time!";
                     tempText[1] = "Keep dropping bombs to clear the field";
                     isBombRound = true;
-                    if (game.gameType == 0)
+                    if (game.gameType == (int)GameType.Defense)
                     {
                         numEnemyOne = 100;
                     }
@@ -519,7 +519,7 @@ namespace SolnoVo
                     tempText[0] = "It's Bomb time!";
                     tempText[1] = "Keep dropping bombs to clear the field";
                     isBombRound = true;
-                    if (game.gameType == 0)
+                    if (game.gameType == (int)GameType.Defense)
                     {
                         numEnemyOne = 100;
                     }
@@ -550,7 +550,7 @@ namespace SolnoVo
                     tempText[0] = "It's Bomb time!";
                     tempText[1] = "Keep dropping bombs to clear the field";
                     isBombRound = true;
-                    if (game.gameType == 0)
+                    if (game.gameType == (int)GameType.Defense)
                     {
                         numEnemyOne = 100;
                     }
