@@ -70,9 +70,7 @@ namespace SolnoVo
         {
             // RoundManager must be registered as a game service. Otherwise the cast yields null
             // and the next line throws.
-            object service = Game.Services.GetService(typeof(RoundManager));
-
-            RoundManager roundManager = (RoundManager)service;
+            RoundManager roundManager = (RoundManager)Game.Services.GetService(typeof(RoundManager));
             roundManager.firstBarrierBuilt = true;
         }
 

@@ -1540,8 +1540,7 @@ namespace SolnoVo
             bounds.Width = (int)(35 * spriteScale);
             bounds.Height = (int)(71 * spriteScale);
 
-            Rectangle newBox = Helper.CalculateBoundingRectangle(bounds, spriteRotation);
-            return newBox;
+            return Helper.CalculateBoundingRectangle(bounds, spriteRotation);
         }
 
         /// <summary>

@@ -159,8 +159,7 @@ namespace SolnoVo
 
             // Enemy tiles are cleared and re-marked every frame. This must follow the update loop
             // so the marks match the new positions.
-            Map tempMap = game.actionScene.map;
-            tempMap.clearEnemyTiles();
+            game.actionScene.map.clearEnemyTiles();
 
             for (int cIndex = 0; cIndex < objects.Count; cIndex++)
             {

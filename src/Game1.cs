@@ -1025,9 +1025,7 @@ namespace SolnoVo
                     sum += fpsHistory[i];
                 }
                 //divide by total number of history
-                int fpsHistoryTotal = sum / 30;
-
-                fps = fpsHistoryTotal;
+                fps = sum / 30;
 
             }
         }

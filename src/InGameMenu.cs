@@ -322,7 +322,6 @@ namespace SolnoVo
         public void DrawHUD(GameTime gameTime){
             if (game.actionScene.Paused)
             {
-                SpriteBatch spriteBatch = (SpriteBatch)Game.Services.GetService(typeof(SpriteBatch)); 
                 menu.Draw(gameTime);
             }
             base.Draw(gameTime);
