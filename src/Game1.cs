@@ -432,7 +432,7 @@ namespace SolnoVo
             if (liveError > 0)
                 liveError--;
 
-            // Slow power counts down here after base.Update.
+            // Slow power counts down here, before base.Update.
             updatePower();
             base.Update(gameTime);
         }

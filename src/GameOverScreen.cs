@@ -17,8 +17,7 @@ namespace SolnoVo
     public class GameOverScreen : DrawableGameComponent
     {
         /// <summary>
-        /// This field is not assigned in the shown code. The panel draws through spriteBatch,
-        /// drawText and TextManager instead.
+        /// Never assigned. The panel draws through spriteBatch, drawText and TextManager instead.
         /// </summary>
         public TextMenuComponent menu;
 

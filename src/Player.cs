@@ -212,7 +212,7 @@ namespace SolnoVo
             this.playerIndex = inputPlayerID;
             Rectangle turretRect = Rectangle.Empty;
 
-            // Sets the player Sprite Color
+            // Picks the player's turret frame
             if (playerIndex == PlayerIndex.One)
             {
                 // Each player uses its own 30-pixel-wide turret column on the sheet.
@@ -3579,7 +3579,7 @@ namespace SolnoVo
                     tempColor, 0f, new Vector2(40, 27.5f),
                     0.5f, SpriteEffects.None, 0f);
 
-                // This shows whole seconds rounded up plus one, at 60 frames a second. For example
+                // This shows whole seconds rounded down plus one, at 60 frames a second. For example
                 // 240 frames shows 5, and 1 frame shows 1.
                 int secCount = (bombCooldown + 60) / 60;
 

@@ -18,8 +18,7 @@ namespace SolnoVo
 
         public void Update()
         {
-            // Counts down once per Update and stops at zero; the shown code never sets
-            // curCooldown.
+            // Counts down once per Update and stops at zero; nothing sets curCooldown.
             if (curCooldown > 0)
             {
                 curCooldown--;
