@@ -2127,14 +2127,14 @@ namespace SolnoVo
             // This is the step budget per FindPath call: 50 normally, 150 in challenge mode, where
             // many more searches run per build. A search that runs over the budget stays busy and
             // continues across frames.
-            int pathsToRun = 50;
+            int maxNodes = 50;
 
             if (game.gameType == (int)GameType.Survival)
             {
-                pathsToRun = 150;
+                maxNodes = 150;
             }
 
-            pfm.pathFinders[curPathFinderIndex].FindPath(pathsToRun, start, end, true);
+            pfm.pathFinders[curPathFinderIndex].FindPath(maxNodes, start, end, true);
 
             // The search did not finish in its budget. The finder is locked to this player and
             // pathfindingInProgress is raised. The false returned here means "not known yet".
@@ -3551,9 +3551,9 @@ namespace SolnoVo
                     playerColor = Color.Yellow;
                 }
 
-                Rectangle testFrame = new Rectangle(480, 0, 40, 450);
-                origin = new Vector2(testFrame.Width / 2, testFrame.Height / 2);
-                spriteBatch.Draw(texture, getCenterPoint(), testFrame,
+                Rectangle aimLineFrame = new Rectangle(480, 0, 40, 450);
+                origin = new Vector2(aimLineFrame.Width / 2, aimLineFrame.Height / 2);
+                spriteBatch.Draw(texture, getCenterPoint(), aimLineFrame,
                     new Color(playerColor, 200), spriteRotation, origin,
                     0.75f, SpriteEffects.None, 0f);
             }
